@@ -1,0 +1,225 @@
+using UnityEngine;
+using System.Collections;
+using System.Xml;
+using UnityScript.Lang;
+using System;
+using Boo.Lang.Runtime;
+using Boo.Lang;
+
+[Serializable]
+public class Language : MonoBehaviour
+{
+	[NonSerialized]
+	public static bool init = false;
+	//nome nella cartella Resources
+	[NonSerialized]
+	public static TextAsset asset;
+	[NonSerialized]
+	public static Global global;
+	//DOM del documento lingua
+	[NonSerialized]
+	public static XmlDocument xmlDoc;
+
+	/// <summary>
+	/// Every lookup loads the document on first use. Global.global must already be set by
+	/// Global.Awake at that point.
+	/// </summary>
+	public static string localizedText(string key)
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+
+		// The language enum is concatenated as its name. The path tries the loaded scene name
+		// first and then Levels.currentLevelName.
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Application.loadedLevelName), "']/text[@name='"), key), "']");
+		node = xRoot .SelectSingleNode (pathStr);
+		if (RuntimeServices.EqualityOperator(node, null))
+		{
+			pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Levels.currentLevelName), "']/text[@name='"), key), "']");
+			node = xRoot .SelectSingleNode (pathStr);
+			if (RuntimeServices.EqualityOperator(node, null))
+			{
+				// A missing translation shows the key itself rather than an empty string.
+				return key;
+			}
+		}
+		return node.InnerText;
+	}
+	
+	public static string localizedGlobalText(string key)
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+		//the new path 
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/global/text[@name='"), key), "']");
+		node = xRoot .SelectSingleNode (pathStr);
+
+		if (!RuntimeServices.EqualityOperator(node, null))
+		{
+			return node.InnerText;
+		}
+		//return empty string
+		return string.Empty;
+	}
+	public static string localizedMsgText(string key, string component)
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+
+		// component is appended as a child path under the msg element.
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/msg[@name='"), key), "']/"), component);
+		node = xRoot .SelectSingleNode (pathStr);
+		if (!RuntimeServices.EqualityOperator(node, null))
+		{
+			return node.InnerText;
+		}
+		
+		return string.Empty;
+	}
+
+	public static UnityScript.Lang.Array textList()
+	{
+		UnityScript.Lang.Array temp = new UnityScript.Lang.Array();
+
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+		//our node list of text tags
+		XmlNodeList nodeList = null;
+
+		//get the DOM document
+		XmlNode xRoot = xmlDoc.DocumentElement;
+		//a path to all text nodes
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Application.loadedLevelName), "']/text");
+
+		nodeList = xRoot .SelectNodes (pathStr);
+
+		//if non ci stanno le cazzo di stringhe
+		if (RuntimeServices.EqualityOperator(nodeList, null))
+		{
+			return null;
+		}
+		else {
+			//scorro i nodi e aggiungo ad un Array i loro nomi
+			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(nodeList);
+			while (enumerator.MoveNext())
+			{
+				object o = enumerator.Current;
+				
+				if (!(o is XmlNode))
+				{
+					o = RuntimeServices.Coerce(o, typeof(XmlNode));
+				}
+				XmlNode node = (XmlNode)o;
+				// Every text element must carry a name attribute; otherwise the lookup throws.
+				temp.Push(node.Attributes["name"].Value);
+				UnityRuntimeServices.Update(enumerator, node);
+			}
+
+			return temp;
+		}
+	}
+
+	public static bool languagePresent (string key)
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+		
+		// key is compared with the type attribute, which holds SystemLanguage enum names.
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", key), "']");
+		node = xRoot .SelectSingleNode (pathStr);
+		if (RuntimeServices.EqualityOperator(node, null))
+		{
+			return false;
+		}
+		
+		return true;
+	}
+
+	public static SystemLanguage nextLanguage ()
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+		
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+		
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), " + 1']");
+		node = xRoot .SelectSingleNode (pathStr);
+		
+		//DEVO TROVARE IL SYSTEM LANGUAGE CHE CORRISPONDA A node.InnerText
+		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(typeof(SystemLanguage));
+		// Finds the enum whose name equals the node text. English is returned when none matches.
+		while (enumerator.MoveNext())
+		{
+				SystemLanguage lang = (SystemLanguage) enumerator.Current;
+				if (lang.ToString() == node.InnerText)
+				{
+						return lang;
+				}
+		}
+		return SystemLanguage.English;
+	}
+
+	public static string languageName ()
+	{
+		if (!init)
+		{
+			Init();
+			init = true;
+		}
+		XmlNode node = null;
+		XmlNode xRoot = xmlDoc.DocumentElement;
+		
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']");
+		node = xRoot .SelectSingleNode (pathStr);
+		
+		// Returns the display name stored on the current language's element. It throws if that
+		// element or its name attribute is missing.
+		return node.Attributes["name"].Value;
+	}
+
+	/// <summary>
+	/// Loads Resources/Localization as XML and caches Global.global. Callers set the init flag, so
+	/// calling Init directly parses the file again.
+	/// </summary>
+	public static void Init ()
+	{
+		//load from resources
+		asset = (TextAsset) Resources.Load("Localization", typeof(TextAsset));
+		
+		global = Global.global;
+		
+		//felice macina dom
+		xmlDoc = new XmlDocument();
+		xmlDoc.LoadXml(asset.text);
+	}
+
+}
