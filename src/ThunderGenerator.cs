@@ -45,7 +45,7 @@ public class ThunderGenerator : MonoBehaviour{
 
 	private bool amivisible=true;
 
-	public override void MyStart() 
+	public virtual void MyStart() 
 	{
 		//if target isn't set, quit
 		if(!target) return;
@@ -100,7 +100,7 @@ public class ThunderGenerator : MonoBehaviour{
 
 	}
 
-	public override void MyStop()
+	public virtual void MyStop()
 	{
 		// Destroying the child also removes lineRenderer2, which lives on it.
 		Object.Destroy(gOTmp);
@@ -108,7 +108,7 @@ public class ThunderGenerator : MonoBehaviour{
 		lineRenderer1=null;lineRenderer2=null;
 	}
 
-	public override void  Update () 
+	public virtual void  Update () 
 	{
 		//if target or lineRenderer1 isn't set, quit
 		if(!target || !lineRenderer1) return;
@@ -132,7 +132,7 @@ public class ThunderGenerator : MonoBehaviour{
 		}
 	}
 	
-	public override void MyUpdate()
+	public virtual void MyUpdate()
 	{
 		//if target or lineRenderer1 isn't set, quit
 		if(!target || !lineRenderer1) return;
@@ -154,7 +154,7 @@ public class ThunderGenerator : MonoBehaviour{
 		}
 	}
 
-	public override bool Calc(int i)
+	public virtual bool Calc(int i)
 	{
 		//**segment 0
 		//calculate position of the segment on a straight line (between start and stop point)
@@ -191,5 +191,5 @@ public class ThunderGenerator : MonoBehaviour{
 		return true;
 	}
 	
-	public override void Main(){ }
+	public virtual void Main(){ }
 }

@@ -679,7 +679,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				// The palette is laid out in columns of five, counted from the right for 20 slots.
 				// Example: i = 7 gives (19-7)/5 = 2 by integer division, so the x is 170 from the
 				// right edge and the y is 2*85+50 = 220.
-				for (int i = 0; i < (Global.global.prefabTypeName as Array).Length; i++) {
+				for (int i = 0; i < (Global.global.prefabTypeName as System.Array).Length; i++) {
 					if (MyButton(new UnityEngine.Rect(MyUtils.w + MyUtils.b - 85 * UnityEngine.Mathf.CeilToInt((19 - i) / 5) - itemsOffset, i % 5 * 85 + 50, 80f, 80f), Global.global.prefabTypeIcons[i], Global.global.prefabTypeName[i], UnityEngine.Vector2.left)) {
 						objectToInstantiate = Global.global.prefabTypeName[i];
 						selectedObject = i;

@@ -1,0 +1,26 @@
+// Stand-in for the game's web server: command line entry that runs GameServer until stdin closes or "quit".
+using System;
+
+namespace Server
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			if (args.Length < 2)
+			{
+				Console.Error.WriteLine("usage: Server PORT DATADIR");
+				return 1;
+			}
+			GameServer server = new GameServer(args[1]);
+			server.Start(int.Parse(args[0]));
+			Console.WriteLine(server.Url);
+			string line;
+			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+			{
+			}
+			server.Stop();
+			return 0;
+		}
+	}
+}
