@@ -1,4 +1,4 @@
-// Stand-in for the game's web server: command line entry that runs GameServer until stdin closes or "quit".
+// Stand-in for the game's web server: command line entry that runs GameServer until "quit" or the process is stopped.
 using System;
 
 namespace Server
@@ -19,6 +19,9 @@ namespace Server
 			while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
 			{
 			}
+			// Started in the background, standard input ends at once: keep serving until stopped.
+			if (line == null)
+				System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
 			server.Stop();
 			return 0;
 		}
