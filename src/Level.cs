@@ -229,6 +229,12 @@ public partial class Level : MonoBehaviour {
 	}
 	
 	public IEnumerator EndLevel (bool success) {
+		if(!isEndingLevel) {
+			isEndingLevel = true;
+			endTime = Time.timeSinceLevelLoad - timeBeforeStart;
+			if(success && !Levels.isUserLevel && !Levels.fromTheWeb && (bestTime == 0 || endTime < bestTime))
+				PlayerPrefs.SetFloat(Levels.currentLevelName + "BestTime", endTime);
+		}
 		var parameters = new Dictionary<string, object>();
 		parameters["name"] = Levels.currentLevelName;
 		
@@ -282,6 +288,11 @@ public partial class Level : MonoBehaviour {
 		// The score screen appears with time frozen two seconds after the level ends. It still
 		// works because OnGUI ignores timeScale.
 		Time.timeScale = 0;
+	}
+
+	// The score board stops time; whatever scene its buttons load must run again.
+	public void OnDestroy () {
+		Time.timeScale = 1;
 	}
 
 	public void DoNothing (bool success) {

@@ -34,6 +34,7 @@ public abstract class Play : IDisposable
 		Levels.isUserLevel = Levels.fromTheWeb = Levels.match = Levels.matchWon = Levels.stageChange = false;
 		Levels.backScene = "menuLevel";
 		MyGPG.ok = MyGPG.matchWaiting = false;
+		GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 		UnityEngine.Advertisements.Advertisement.shown = 0;
 		UnityEngine.Analytics.Analytics.events.Clear();
 		foreach (string v in new[] { "GAME_PLAYER", "GAME_OPPONENT", "GAME_MATCHES" })
@@ -59,10 +60,10 @@ public abstract class Play : IDisposable
 		return Engine.screen.Any(l => l.Contains(text));
 	}
 
-	/// <summary>Clicks the middle of the first thing on screen whose line holds the text (a texture name or a button's text).</summary>
+	/// <summary>Clicks the middle of the first thing on screen whose line holds the text (a texture name, a button's text or a texture button's name).</summary>
 	protected static void Click(string text)
 	{
-		string line = Engine.screen.FirstOrDefault(l => l.StartsWith("texture " + text + " ") || l.StartsWith("button ") && l.Contains("\"" + text + "\""));
+		string line = Engine.screen.FirstOrDefault(l => l.StartsWith("texture " + text + " ") || l.StartsWith("button ") && (l.Contains("\"" + text + "\"") || l.Split(' ')[5] == text));
 		Assert.True(line != null, "not on screen: " + text + "\n" + string.Join("\n", Engine.screen));
 		string[] w = line.Split(' ');
 		int at = w[0] == "texture" ? 2 : 1;

@@ -129,6 +129,8 @@ namespace UnityEngine
 		{
 			if (o.destroyed) return;
 			GameObject g = o as GameObject;
+			foreach (Component c in g != null ? g.components.ToArray() : new[] { (Component)o })
+				if (c is MonoBehaviour && ((MonoBehaviour)c).awoken && !c.destroyed) Send(c, "OnDestroy");
 			if (g != null) {
 				foreach (Transform child in g.transform.children.ToArray()) DestroyNow(child.gameObject);
 				foreach (Component c in g.components) c.destroyed = true;
@@ -232,7 +234,10 @@ namespace UnityEngine
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.Name == "awoken" || f.Name == "started" || f.Name == "guiDepth") continue;
 					if (!engine && (f.GetCustomAttribute<NonSerializedAttribute>() != null || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-					f.SetValue(to, Remap(f.GetValue(from), map));
+					object value = f.GetValue(from);
+					// Collections other than arrays are not serialized: the clone keeps its own.
+					if (!engine && value is ICollection && !(value is System.Array)) continue;
+					f.SetValue(to, Remap(value, map));
 				}
 			}
 			to.OnCloned();
@@ -298,10 +303,19 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Whether Destroy was called on the component or on its object or one above it this frame.</summary>
+		static bool Doomed(Component c)
+		{
+			if (destroyQueue.Contains(c)) return true;
+			for (Transform t = c.transform; t != null; t = t.parent)
+				if (destroyQueue.Contains(t.gameObject)) return true;
+			return false;
+		}
+
 		static void RunStarts()
 		{
 			foreach (MonoBehaviour b in Behaviours()) {
-				if (b.started || !b.enabled || !b.awoken) continue;
+				if (b.started || !b.enabled || !b.awoken || Doomed(b)) continue;
 				b.started = true;
 				IEnumerator routine = Send(b, "Start") as IEnumerator;
 				if (routine != null) StartCoroutine(b, routine);
@@ -319,8 +333,9 @@ namespace UnityEngine
 		{
 			frame++;
 			Input.BeginFrame();
-			RunStarts();
 			float dt = FrameTime * Time.timeScale;
+			Time.deltaTime = dt;
+			RunStarts();
 			Time.time += dt;
 			Time.timeSinceLevelLoad += dt;
 			while (Time.timeScale > 0 && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f) {

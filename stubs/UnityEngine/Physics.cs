@@ -25,7 +25,7 @@ namespace UnityEngine
 		}
 		internal Vector3 Axis(int i) { return transform.rotation * (i == 0 ? Vector3.right : i == 1 ? Vector3.up : Vector3.forward); }
 
-		/// <summary>Distance along a unit ray to the box, or -1; a ray that starts inside does not hit it.</summary>
+		/// <summary>Distance along a unit ray to the box, or -1; a ray that starts inside does not hit it, one that starts on a face (within 0.0001) and goes in hits it at 0.</summary>
 		internal float Cast(Vector3 origin, Vector3 dir, out Vector3 normal)
 		{
 			normal = Vector3.zero;
@@ -37,9 +37,10 @@ namespace UnityEngine
 			for (int i = 0; i < 3; i++) {
 				Vector3 a = Axis(i);
 				float o = Vector3.Dot(origin - c, a), d = Vector3.Dot(dir, a);
-				if (Math.Abs(o) > h[i]) inside = false;
-				if (Math.Abs(d) < 1e-9f) {
-					if (Math.Abs(o) > h[i]) return -1;
+				if (Math.Abs(o) > h[i] - 1e-4f) inside = false;
+				// Parallel to a pair of faces: a ray along a face, as on the seam of two blocks side by side, still hits.
+				if (Math.Abs(d) < 1e-6f) {
+					if (Math.Abs(o) > h[i] + 1e-5f) return -1;
 					continue;
 				}
 				float t1 = (-h[i] - o) / d, t2 = (h[i] - o) / d;
@@ -56,12 +57,12 @@ namespace UnityEngine
 				if (t2 < tmax) tmax = t2;
 				if (tmin > tmax) return -1;
 			}
-			if (inside || tmax < 0 || tmin < 0 || hitAxis < 0) return -1;
+			if (inside || tmax < 0 || tmin < -1e-3f || hitAxis < 0) return -1;
 			normal = Axis(hitAxis) * hitSign;
-			return tmin;
+			return Math.Max(tmin, 0);
 		}
 
-		internal bool Overlaps(Collider other)
+		internal bool Overlaps(Collider other, float margin)
 		{
 			Vector3[] a = { Axis(0), Axis(1), Axis(2) }, b = { other.Axis(0), other.Axis(1), other.Axis(2) };
 			Vector3 ha = Half, hb = other.Half, d = other.Center - Center;
@@ -76,7 +77,7 @@ namespace UnityEngine
 					ra += ha[i] * Math.Abs(Vector3.Dot(a[i], l));
 					rb += hb[i] * Math.Abs(Vector3.Dot(b[i], l));
 				}
-				if (Math.Abs(Vector3.Dot(d, l)) >= ra + rb - 1e-4f * l.magnitude) return false;
+				if (Math.Abs(Vector3.Dot(d, l)) >= ra + rb + margin * l.magnitude) return false;
 			}
 			return true;
 		}
@@ -136,14 +137,18 @@ namespace UnityEngine
 
 		internal Collider[] Own { get { return gameObject.GetComponentsInChildren(typeof(Collider)).Cast<Collider>().Where(c => c.enabled).ToArray(); } }
 
-		/// <summary>Sweeps the body's boxes along direction: rays from the corners, edge middles, face centres and centre of each box.</summary>
-		public bool SweepTest(Vector3 direction, out RaycastHit hit, float maxDistance)
+		/// <summary>Sweeps the body's boxes along direction, as Unity's does: colliders the body already touches are not reported. The hit point is the middle of the box's side that meets the surface, as a capsule touches a face under its middle.</summary>
+		public bool SweepTest(Vector3 direction, out RaycastHit hit, float maxDistance) { return Sweep(direction, out hit, maxDistance, false); }
+
+		/// <summary>Rays from the corners, edge middles, face centres and centre of each box; with touching, faces at distance 0 count too.</summary>
+		internal bool Sweep(Vector3 direction, out RaycastHit hit, float maxDistance, bool touching)
 		{
 			hit = new RaycastHit();
 			hit.distance = float.PositiveInfinity;
 			Vector3 dir = direction.normalized;
 			if (dir.sqrMagnitude < 0.5f) return false;
 			Collider[] own = Own;
+			Collider from = null;
 			foreach (Collider c in own) {
 				Vector3 center = c.Center, h = c.Half;
 				for (int i = -1; i <= 1; i++)
@@ -151,10 +156,17 @@ namespace UnityEngine
 						for (int k = -1; k <= 1; k++) {
 							Vector3 p = center + c.Axis(0) * (h.x * i) + c.Axis(1) * (h.y * j) + c.Axis(2) * (h.z * k);
 							RaycastHit h2;
-							if (Physics.Cast(p, dir, out h2, maxDistance, -1, own) && h2.distance < hit.distance) hit = h2;
+							if (Physics.Cast(p, dir, out h2, maxDistance, -1, own) && (touching || h2.distance > 1e-4f) && h2.distance < hit.distance) {
+								hit = h2;
+								from = c;
+							}
 						}
 			}
-			return hit.collider != null;
+			if (from == null) return false;
+			float reach = 0;
+			for (int i = 0; i < 3; i++) reach += from.Half[i] * Math.Abs(Vector3.Dot(from.Axis(i), hit.normal));
+			hit.point = from.Center - hit.normal * reach + dir * hit.distance;
+			return true;
 		}
 	}
 
@@ -196,7 +208,7 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit) { return Cast(ray.origin, ray.direction, out hit, float.PositiveInfinity, -1, null); }
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit) { return Cast(start, end - start, out hit, (end - start).magnitude, -1, null); }
 
-		/// <summary>One fixed step: bodies that are not kinematic move by their velocity; a body's box that starts to overlap another collider sends OnCollisionEnter to both.</summary>
+		/// <summary>One fixed step: bodies that are not kinematic move by their velocity and stop at the colliders in the way, losing the speed into them; a body's box that comes within the contact offset (0.01) of another collider sends OnCollisionEnter to both.</summary>
 		internal static void Step(float dt)
 		{
 			List<Collider> colliders = Colliders().ToList();
@@ -205,12 +217,21 @@ namespace UnityEngine
 				Rigidbody rb = g.GetComponent(typeof(Rigidbody)) as Rigidbody;
 				if (rb == null || rb.isKinematic) continue;
 				if (rb.drag > 0) rb.velocity = rb.velocity * Math.Max(0, 1 - rb.drag * dt);
-				rb.position = rb.position + rb.velocity * dt;
+				Vector3 move = rb.velocity * dt;
+				RaycastHit hit;
+				for (int i = 0; i < 3 && rb.Sweep(move, out hit, move.magnitude, true); i++) {
+					Vector3 free = move.normalized * Math.Max(0, hit.distance - 0.001f);
+					rb.position = rb.position + free;
+					move = move - free;
+					move = move - hit.normal * Math.Min(0, Vector3.Dot(move, hit.normal));
+					rb.velocity = rb.velocity - hit.normal * Math.Min(0, Vector3.Dot(rb.velocity, hit.normal));
+				}
+				rb.position = rb.position + move;
 				Collider[] own = rb.Own;
 				HashSet<Collider> now = new HashSet<Collider>();
 				foreach (Collider other in colliders) {
 					if (other.destroyed || own.Contains(other)) continue;
-					if (own.Any(c => c.Overlaps(other))) now.Add(other);
+					if (own.Any(c => c.Overlaps(other, 0.01f))) now.Add(other);
 				}
 				foreach (Collider other in now) {
 					if (rb.touching.Contains(other) || rb.destroyed || other.destroyed) continue;
