@@ -121,7 +121,7 @@ namespace UnityEngine
 			set
 			{
 				sharedMaterial = value;
-				instanced = true;
+				instanced = false;
 			}
 		}
 
