@@ -228,12 +228,40 @@ public partial class Level : MonoBehaviour {
 		MyGPG.asa = w.text;
 	}
 	
+	// The finished time is stored as a game on the server; in a match it answers the opponent's game.
+	private IEnumerator newGame () {
+		WWWForm form = new WWWForm ();
+		form.AddField("userid", MyGPG.id);
+		form.AddField("token", Encryptation.Encrypt(MyGPG.myidtoken));
+		form.AddField("levelid", Levels.onlineId);
+		form.AddField("time", endTime.ToString());
+		form.AddField("game", Levels.match ? MyGPG.match : 0);
+		WWW w = new WWW (Global.serverUrl + "newGame.php", form);
+		yield return w;
+		
+		int.TryParse(w.text, out Levels.gameid);
+		// Beating the opponent's time ends the match: its data becomes both games, and this player wins.
+		if(Levels.match && endTime < Levels.opponentTime) {
+			byte[] data = new byte[8];
+			BitConverter.GetBytes(MyGPG.match).CopyTo(data, 0);
+			BitConverter.GetBytes(Levels.gameid).CopyTo(data, 4);
+			GooglePlayGames.BasicApi.Multiplayer.MatchOutcome outcome = new GooglePlayGames.BasicApi.Multiplayer.MatchOutcome();
+			foreach(GooglePlayGames.BasicApi.Multiplayer.Participant participant in MyGPG.myMatch.Participants) {
+				outcome.SetParticipantResult(participant.ParticipantId, participant.ParticipantId.Equals(MyGPG.myMatch.SelfParticipantId) ? GooglePlayGames.BasicApi.Multiplayer.MatchOutcome.ParticipantResult.Win : GooglePlayGames.BasicApi.Multiplayer.MatchOutcome.ParticipantResult.Loss, 0);
+			}
+			GooglePlayGames.PlayGamesPlatform.Instance.TurnBased.Finish(MyGPG.myMatch, data, outcome, OnFinishingMatch);
+			Levels.matchWon = true;
+		}
+	}
+	
 	public IEnumerator EndLevel (bool success) {
 		if(!isEndingLevel) {
 			isEndingLevel = true;
 			endTime = Time.timeSinceLevelLoad - timeBeforeStart;
 			if(success && !Levels.isUserLevel && !Levels.fromTheWeb && (bestTime == 0 || endTime < bestTime))
 				PlayerPrefs.SetFloat(Levels.currentLevelName + "BestTime", endTime);
+			if(success && Levels.fromTheWeb)
+				StartCoroutine(newGame());
 		}
 		var parameters = new Dictionary<string, object>();
 		parameters["name"] = Levels.currentLevelName;

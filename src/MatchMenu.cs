@@ -59,6 +59,8 @@ public class MatchMenu : MonoBehaviour
 		}
 		internet_ok = MyUtils.CheckForInternetConnection();
 		Levels.isUserLevel = false;
+		// Only PlayLevel plays in the match; whatever leaves this scene otherwise plays without it.
+		Levels.match = false;
 		Levels.backScene = "Menu";
 		global = (Global)GameObject.FindGameObjectsWithTag("Global")[0].GetComponent(typeof(Global));
 		// Without a connection or a Play Games login the coroutine stops, and errMan shows a

@@ -16,6 +16,8 @@ using Xunit;
 public class OnlineTests : Play
 {
 	const string LevelXml = "<level><element id=\"0\" posX=\"0\" posY=\"0\" rot=\"0\" type=\"Player\" /><element id=\"1\" posX=\"3\" posY=\"0\" rot=\"0\" type=\"Door\" /></level>";
+	/// <summary>A level to play: the hero in a room, the door three steps to his right.</summary>
+	internal const string RoomXml = "<level><element id=\"1\" type=\"Room\" posX=\"3\" posY=\"2\" rot=\"(0.0, 0.0, 0.0)\" /><element id=\"0\" type=\"Player\" posX=\"1.5\" posY=\"0.1\" rot=\"(0.0, 0.0, 0.0)\" /><element id=\"3\" type=\"Door\" posX=\"4.5\" posY=\"0.1\" rot=\"(0.0, 0.0, 0.0)\" /></level>";
 	readonly string oldUrl = Global.serverUrl;
 	readonly Server.GameServer server;
 
@@ -37,7 +39,7 @@ public class OnlineTests : Play
 		base.Dispose();
 	}
 
-	static int FreePort()
+	internal static int FreePort()
 	{
 		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
@@ -46,24 +48,47 @@ public class OnlineTests : Play
 		return port;
 	}
 
+	string Upload(string name, string description, string author, string xml = LevelXml)
+	{
+		return Upload(server.Url, name, description, author, xml);
+	}
+
 	/// <summary>Uploads a level as the editor does; the answer is "id;file".</summary>
-	string Upload(string name, string description, string author)
+	internal static string Upload(string url, string name, string description, string author, string xml)
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("userid", author);
 		form.AddField("name", name);
 		form.AddField("description", description);
-		form.AddBinaryData("file", Encoding.UTF8.GetBytes(LevelXml), name + ".xml", "text/xml");
-		return new WWW(server.Url + "loadLevel.php", form).text;
+		form.AddBinaryData("file", Encoding.UTF8.GetBytes(xml), name + ".xml", "text/xml");
+		return new WWW(url + "loadLevel.php", form).text;
 	}
 
-	void Like(string id, string player, string endpoint = "likeLevel.php")
+	/// <summary>The server's answer: the level's rating.</summary>
+	string Like(string id, string player, string endpoint = "likeLevel.php")
 	{
 		WWWForm form = new WWWForm();
 		form.AddField("userid", player);
 		form.AddField("levelid", id);
-		Assert.Null(new WWW(server.Url + endpoint, form).error);
+		WWW w = new WWW(server.Url + endpoint, form);
+		Assert.Null(w.error);
+		return w.text;
 	}
+
+	internal static Level Lvl { get { return (Level)Camera.main.GetComponent(typeof(Level)); } }
+
+	/// <summary>Lets the loaded level start, waits, walks right to the door and lets the end board come up.</summary>
+	internal static void PlayToTheDoor(float wait = 0)
+	{
+		Engine.Run(1.5f + wait);
+		Engine.Hold("right");
+		for (int i = 0; i < 600 && !Lvl.isEndLevel; i++)
+			Engine.Frame();
+		Engine.Release("right");
+		Engine.Run(2.1f);
+	}
+
+	static string Rating() { return Engine.screen.First(l => l.StartsWith("label 390 145 ")); }
 
 	static string Shown()
 	{
@@ -179,5 +204,72 @@ public class OnlineTests : Play
 		Engine.Run(0.1f);
 		fake.Close();
 		Assert.True(Shows("Upload failed"), string.Join("\n", Engine.screen));
+	}
+
+	[Fact]
+	public void APlayerLikesALevelOnceAndUnlikeTakesItBack()
+	{
+		string id = Upload("Walk", "", "carol").Split(';')[0];
+		Like(id, "bob");
+		Assert.Equal("1", Like(id, "bob"));
+		Assert.Equal("2", Like(id, "dave"));
+		Like(id, "bob", "unlikeLevel.php");
+		Assert.Equal("1", Like(id, "bob", "unlikeLevel.php"));
+	}
+
+	[Fact]
+	public void TheEditorUploadsASavedLevelThatThenPlaysFromTheServer()
+	{
+		Directory.CreateDirectory(Path.Combine(data, "Levels"));
+		File.WriteAllText(Path.Combine(data, "Levels", "mine.xml"), RoomXml);
+		File.WriteAllText(Path.Combine(data, "Levels", "TestTrial.xml"), RoomXml);
+		// As the editor is back from test play of the saved level "mine".
+		Levels.oldCurrentLevelName = "mine";
+		Levels.isUserLevel = true;
+		LevelLoad.loadOld = false;
+		XmlLevelHandler.init = false;
+		Load("levelEditor", 0.5f);
+		Click("fileBarArrow");
+		Engine.Run(0.5f);
+		Click("uploadButton");
+		Engine.Frame();
+		Assert.Contains("field 350 123 350 25 \"mine\"", Engine.screen);
+		Engine.Click(400, 185);
+		Engine.TypeText("to the door");
+		Click("yes");
+		Engine.Run(0.1f);
+		Assert.True(Shows("\"Level uploaded\""));
+		Click("okButton");
+		PlayToTheDoor();
+		Assert.Equal(server.Url + "user_levels/lvl1_mine.xml", Levels.currentLevelName);
+		Assert.True(Lvl.isSuccess);
+		OpenList();
+		Assert.Equal("mine", Shown());
+		Assert.True(Shows("\"to the door\"") && Shows("\"by alice\""));
+	}
+
+	[Fact]
+	public void AListedLevelPlaysShowsItsBestTimeAndIsLikedAndUnliked()
+	{
+		Upload("Walk", "to the door", "carol", RoomXml);
+		OpenList();
+		Click("continueButton");
+		PlayToTheDoor();
+		Assert.True(Shows("\"Level complete!\"") && Shows("\"Best time\""));
+		string time = Engine.screen.First(l => l.StartsWith("label 270 235 ")).Split(' ')[5];
+		Click("likeButton");
+		Click("exitButton");
+		Engine.Run(0.1f);
+		Assert.Equal("onlineLevelMenu", Application.loadedLevelName);
+		Assert.EndsWith("\"1\"", Rating());
+		Assert.True(Shows("\"Best time " + time.Trim('"') + "\""));
+		Click("continueButton");
+		PlayToTheDoor(1);
+		Assert.Contains("label 270 190 350 38 " + time, Engine.screen);
+		Click("likeButtonLiked");
+		Click("exitButton");
+		Engine.Run(0.1f);
+		Assert.EndsWith("\"0\"", Rating());
+		Assert.Empty(Engine.errors);
 	}
 }

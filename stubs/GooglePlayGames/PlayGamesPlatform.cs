@@ -206,10 +206,13 @@ namespace GooglePlayGames.BasicApi.Multiplayer
 			callback(true);
 		}
 
-		/// <summary>Calls back at once for each match that waits for the signed-in player.</summary>
+		static readonly HashSet<string> announced = new HashSet<string>();
+
+		/// <summary>Calls back at once for each match that waits for the signed-in player, once a match and player in a run, as a notification would.</summary>
 		public void RegisterMatchDelegate(MatchDelegate del)
 		{
-			foreach (XElement m in Waiting().ToList()) del(View(m), false);
+			foreach (XElement m in Waiting().ToList())
+				if (announced.Add(PlayGamesPlatform.Player + "/" + (string)m.Attribute("id") + "/" + (string)m.Attribute("status"))) del(View(m), false);
 		}
 	}
 }
