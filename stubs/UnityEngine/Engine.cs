@@ -98,16 +98,23 @@ namespace UnityEngine
 			Send(b, "Awake");
 		}
 
-		internal static object Send(Component target, string message, params object[] args)
+		/// <summary>The message's method on the type or a base, looked up once.</summary>
+		static MethodInfo Find(Type type, string message, int arguments)
 		{
-			string key = target.GetType().FullName + "." + message + "/" + args.Length;
+			string key = type.FullName + "." + message + "/" + arguments;
 			MethodInfo m;
 			if (!methods.TryGetValue(key, out m)) {
-				for (Type t = target.GetType(); t != null && m == null; t = t.BaseType)
+				for (Type t = type; t != null && m == null; t = t.BaseType)
 					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length == args.Length);
+						.FirstOrDefault(x => x.Name == message && x.GetParameters().Length == arguments);
 				methods[key] = m;
 			}
+			return m;
+		}
+
+		internal static object Send(Component target, string message, params object[] args)
+		{
+			MethodInfo m = Find(target.GetType(), message, args.Length);
 			if (m == null) return null;
 			try {
 				return m.Invoke(target, args);
@@ -265,11 +272,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine co in coroutines) if (co.owner == (object)owner) co.done = true;
-		}
-
 		static void Step(Coroutine co)
 		{
 			co.lastFrame = frame;
@@ -361,7 +363,7 @@ namespace UnityEngine
 
 		static void Gui()
 		{
-			List<MonoBehaviour> list = Behaviours().Where(b => b.enabled && b.started && Method(b, "OnGUI")).ToList();
+			List<MonoBehaviour> list = Behaviours().Where(b => b.enabled && b.started && Find(b.GetType(), "OnGUI", 0) != null).ToList();
 			List<MonoBehaviour> byDepth = list.OrderBy(b => b.guiDepth).ToList();
 			foreach (Event e in Input.Events()) {
 				focusClaimed = false;
@@ -378,13 +380,6 @@ namespace UnityEngine
 		}
 
 		static float YOf(string line) { return float.Parse(line.Substring(0, line.IndexOf('|')), CultureInfo.InvariantCulture); }
-
-		static bool Method(MonoBehaviour b, string name)
-		{
-			for (Type t = b.GetType(); t != null; t = t.BaseType)
-				if (t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null) return true;
-			return false;
-		}
 
 		static void Gui(MonoBehaviour b)
 		{

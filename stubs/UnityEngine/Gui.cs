@@ -49,7 +49,6 @@ namespace UnityEngine
 		public static void DrawTexture(Rect r, Texture t, ScaleMode mode) { DrawTexture(r, t); }
 		public static void DrawTexture(Rect r, Texture t, ScaleMode mode, bool alphaBlend) { DrawTexture(r, t); }
 		public static void Label(Rect r, string text, GUIStyle style) { Engine.Draw(r, "label {rect} " + Quote(text)); }
-		public static void Label(Rect r, string text) { Label(r, text, null); }
 
 		static bool Clicked(Rect r)
 		{
@@ -66,7 +65,6 @@ namespace UnityEngine
 			Engine.Draw(r, "button {rect} " + Quote(text));
 			return Clicked(r);
 		}
-		public static bool Button(Rect r, string text) { return Button(r, text, null); }
 		public static bool Button(Rect r, Texture image)
 		{
 			Engine.Draw(r, "button {rect} " + Name(image));
@@ -131,7 +129,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetKey(KeyCode k) { return held.Contains(Name(k)) || down.Contains(Name(k)); }
-		public static bool GetKey(string k) { return held.Contains(k) || down.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(Name(k)); }
 		public static bool GetKeyDown(string k) { return down.Contains(k); }
 		public static bool GetButtonDown(string name) { return buttons.Contains(name); }

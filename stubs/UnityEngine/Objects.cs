@@ -86,7 +86,6 @@ namespace UnityEngine
 			Engine.Added(c);
 			return c;
 		}
-		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -193,7 +192,6 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
