@@ -63,6 +63,7 @@ public class Program
 			case "down": Engine.Down(F(w[1]), F(w[2])); break;
 			case "move": Engine.Move(F(w[1]), F(w[2])); break;
 			case "up": Engine.Up(F(w[1]), F(w[2])); break;
+			case "pinch": Engine.Pinch(F(w[1]), F(w[2]), F(w[3]), F(w[4])); break;
 			case "key": Engine.Key(w[1]); break;
 			case "hold": Engine.Hold(w[1]); break;
 			case "release": Engine.Release(w[1]); break;

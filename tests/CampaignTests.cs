@@ -248,6 +248,8 @@ public class CampaignTests : Play
 		Engine.Run(1);
 		Engine.Release("v");
 		Assert.Equal(20, camera.orthographicSize);
+		Engine.Pinch(400, 250, 100, 200);
+		Assert.Equal(15, camera.orthographicSize, 1);
 	}
 
 	[Fact]

@@ -140,6 +140,27 @@ public class EditorTests : Play
 	}
 
 	[Fact]
+	public void TheSliderAPinchAndAHandheldPanMoveTheView()
+	{
+		OpenEditor();
+		Camera c = Camera.main;
+		Engine.Down(10, 100);
+		Engine.Move(10, 440);
+		Engine.Up(10, 440);
+		Assert.True(c.orthographicSize > 28);
+		Engine.Pinch(400, 250, 100, 300);
+		Assert.Equal(19, c.orthographicSize, 0);
+		Engine.Run(0.1f);
+
+		Engine.device = DeviceType.Handheld;
+		Vector3 was = c.transform.position;
+		Engine.Down(400, 300);
+		Engine.Move(300, 300);
+		Engine.Up(300, 300);
+		Assert.True(c.transform.position.x > was.x + 1);
+	}
+
+	[Fact]
 	public void PropertiesChangeThePickedPiece()
 	{
 		OpenEditor();

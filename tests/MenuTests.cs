@@ -131,6 +131,21 @@ public class MenuTests : Play
 	}
 
 	[Fact]
+	public void OnAHandheldASwipeSlidesTheLevelSelect()
+	{
+		Engine.device = DeviceType.Handheld;
+		Load("menuLevel", 0.5f);
+		Assert.False(Shows("rightArrowMenu"));
+		Engine.Down(650, 120);
+		Engine.Move(550, 120);
+		Engine.Move(400, 120);
+		Engine.Up(400, 120);
+		Engine.Run(0.5f);
+		Assert.Equal(2, Levels.currentStage);
+		Assert.True(Shows("label 325 57 150 38 \"The Workshop\""));
+	}
+
+	[Fact]
 	public void OneGlobalSoundManAndMusicStayAndEveryButtonClicks()
 	{
 		Load("Menu", 0.5f);

@@ -21,6 +21,7 @@ namespace UnityEngine
 		static int building, frame;
 		internal static List<string> drawn = new List<string>();
 		internal static int fieldFocus = -1, fieldIndex;
+		internal static int? sliderHeld;
 		internal static bool focusClaimed;
 		internal static string typed;
 		internal static MonoBehaviour guiOwner;
@@ -419,6 +420,17 @@ namespace UnityEngine
 		public static void Down(float x, float y) { Input.Press(x, y); Frame(); }
 		public static void Move(float x, float y) { Input.Move(x, y); Frame(); }
 		public static void Up(float x, float y) { Input.Release(x, y); Frame(); }
+		/// <summary>Two touches centred on x, y (GUI coordinates), their distance going from from to to over ten frames, then both end.</summary>
+		public static void Pinch(float x, float y, float from, float to)
+		{
+			const int steps = 10;
+			for (int i = 0; i <= steps + 1; i++) {
+				float d = from + (to - from) * Math.Min(i, steps) / steps;
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+				Input.QueueTouches(new[] { new Touch { position = new Vector2(x - d / 2, Screen.height - y), phase = phase }, new Touch { position = new Vector2(x + d / 2, Screen.height - y), phase = phase } });
+				Frame();
+			}
+		}
 		public static void Key(string name) { Input.QueueKey(name.ToLowerInvariant()); Frame(); }
 		public static void Hold(string name) { Input.HoldKey(name.ToLowerInvariant(), true); }
 		public static void Release(string name) { Input.HoldKey(name.ToLowerInvariant(), false); }
@@ -445,6 +457,8 @@ namespace UnityEngine
 			screen.Clear();
 			drawn.Clear();
 			fieldFocus = -1;
+			sliderHeld = null;
+			device = DeviceType.Desktop;
 			typed = null;
 			Time.Reset();
 			Input.Reset();

@@ -92,8 +92,19 @@ namespace UnityEngine
 			return text;
 		}
 
+		/// <summary>Follows the mouse's height while the mouse is held after a press inside it.</summary>
 		public static float VerticalSlider(Rect r, float value, float top, float bottom)
 		{
+			int id = Engine.NextFieldId();
+			Event e = Event.current;
+			if (e != null && e.type == EventType.MouseDown && r.Contains(Input.GuiMouse)) {
+				Engine.sliderHeld = id;
+				e.Use();
+			}
+			if (Engine.sliderHeld == id) {
+				value = Mathf.Lerp(top, bottom, (Input.GuiMouse.y - r.y) / r.height);
+				if (!Input.GetMouseButton(0)) Engine.sliderHeld = null;
+			}
 			Engine.Draw(r, string.Format(CultureInfo.InvariantCulture, "slider {{rect}} {0:0.##}", value));
 			return value;
 		}
@@ -116,6 +127,7 @@ namespace UnityEngine
 		static Dictionary<string, float> axes = new Dictionary<string, float>(), queuedAxes = new Dictionary<string, float>();
 		static bool mouseHeld, mouseDown, mouseUp, mouseMoved, pressQueued, releaseQueued;
 		public static Vector3 mousePosition;
+		static Touch[] queuedTouches;
 		public static Touch[] touches = new Touch[0];
 		public static int touchCount { get { return touches.Length; } }
 		public static Touch GetTouch(int i) { return touches[i]; }
@@ -148,6 +160,7 @@ namespace UnityEngine
 		internal static void Press(float x, float y) { mousePosition = new Vector3(x, Screen.height - y, 0); pressQueued = true; }
 		internal static void Move(float x, float y) { mousePosition = new Vector3(x, Screen.height - y, 0); mouseMoved = true; }
 		internal static void Release(float x, float y) { mousePosition = new Vector3(x, Screen.height - y, 0); releaseQueued = true; }
+		internal static void QueueTouches(Touch[] t) { queuedTouches = t; }
 		internal static void QueueKey(string k) { queuedKeys.Add(k); }
 		internal static void QueueButton(string b) { queuedButtons.Add(b); }
 		internal static void QueueAxis(string a, float v) { queuedAxes[a] = v; }
@@ -171,6 +184,12 @@ namespace UnityEngine
 			if (mouseDown) mouseHeld = true;
 			if (mouseUp) mouseHeld = false;
 			pressQueued = releaseQueued = false;
+			// On a handheld the pointer is also the first touch, unless the host sends touches of its own.
+			if (queuedTouches != null) touches = queuedTouches;
+			else if (Engine.device == DeviceType.Handheld && (mouseDown || mouseUp || mouseHeld))
+				touches = new[] { new Touch { position = mousePosition, phase = mouseDown ? TouchPhase.Began : mouseUp ? TouchPhase.Ended : mouseMoved ? TouchPhase.Moved : TouchPhase.Stationary } };
+			else touches = new Touch[0];
+			queuedTouches = null;
 		}
 
 		internal static IEnumerable<Event> Events()
@@ -200,6 +219,8 @@ namespace UnityEngine
 			EndFrame();
 			mouseHeld = pressQueued = releaseQueued = false;
 			mousePosition = Vector3.zero;
+			touches = new Touch[0];
+			queuedTouches = null;
 		}
 	}
 }

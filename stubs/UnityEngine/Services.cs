@@ -1,6 +1,7 @@
 // Stand-in for the Unity services the scripts import: social platform, ads, analytics and image effects; plain state, no network.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
@@ -49,7 +50,11 @@ namespace UnityEngine.Advertisements
 		/// <summary>How many ads were shown.</summary>
 		public static int shown;
 		public static bool IsReady() { return true; }
-		public static void Show() { shown++; }
+		public static void Show()
+		{
+			shown++;
+			Engine.Log("ad shown");
+		}
 	}
 }
 
@@ -65,6 +70,7 @@ namespace UnityEngine.Analytics
 		public static AnalyticsResult CustomEvent(string name, IDictionary<string, object> data)
 		{
 			events.Add(new KeyValuePair<string, IDictionary<string, object>>(name, new Dictionary<string, object>(data)));
+			Engine.Log("event " + name + string.Concat(data.Select(p => " " + p.Key + "=" + p.Value)));
 			return AnalyticsResult.Ok;
 		}
 	}
