@@ -8,7 +8,7 @@ using System.Text;
 /// </summary>
 public class Encryptation
 {
-	public static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("InsideOut token key"));
+	public static readonly byte[] key = SHA256.HashData(Encoding.UTF8.GetBytes("game server token key"));
 
 	public static string Encrypt(string text)
 	{

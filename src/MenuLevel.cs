@@ -42,11 +42,11 @@ public class MenuLevel : MonoBehaviour
 		Levels.backScene = "menuLevel";
 		global = (Global) GameObject.FindGameObjectsWithTag("Global")[0].GetComponent(typeof(Global));
 		// A flag set before this scene loads makes it start already sliding one stage to the
-		// right.
+		// right, unless it is the last stage.
 		if (Levels.stageChange)
 		{
 			Levels.stageChange = false;
-			slideRight = true;
+			slideRight = Levels.currentStage < Levels.stages;
 		}
 	}
 

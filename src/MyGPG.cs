@@ -52,6 +52,7 @@ public class MyGPG : MonoBehaviour
 	{
 		PlayGamesPlatform.Instance.SignOut();
 		ok = false;
+		matchWaiting = false;
 	}
 
 	/// <summary>

@@ -36,7 +36,7 @@ public class Program
 	public static void Settings()
 	{
 		string data = Environment.GetEnvironmentVariable("GAME_DATA");
-		Engine.dataPath = string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".insideout") : Path.GetFullPath(data);
+		Engine.dataPath = string.IsNullOrEmpty(data) ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".puzzle-platformer") : Path.GetFullPath(data);
 		string server = Environment.GetEnvironmentVariable("GAME_SERVER");
 		if (!string.IsNullOrEmpty(server))
 			Global.serverUrl = server.EndsWith("/") ? server : server + "/";

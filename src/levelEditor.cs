@@ -1050,7 +1050,9 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			Levels.fromTheWeb = true;
 			Levels.oldCurrentLevelName = Levels.currentLevelName;
 			// On success the uploaded copy is opened from the server for play, keeping the local
-			// name in oldCurrentLevelName for the return to the editor.
+			// name in oldCurrentLevelName and the work in "TestTrial" for the return to the editor.
+			Levels.currentLevelName = "TestTrial";
+			Save();
 			Levels.currentLevelName = (string)RuntimeServices.op_Addition((string)RuntimeServices.op_Addition(Global.serverUrl, "user_levels/"), mylfilename);
 			Levels.onlineId = mylid;
 			Levels.liked = 0;

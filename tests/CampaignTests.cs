@@ -271,6 +271,12 @@ public class CampaignTests : Play
 	{
 		Start(4, 10);
 		HoldToEnd("right");
+		Click("exitButton");
+		Engine.Run(0.5f);
+		Assert.True(Shows("label 325 57 150 38 \"The Storm\""));
+		Assert.False(Levels.stageChange);
+		Start(4, 10);
+		HoldToEnd("right");
 		Click("continueButton");
 		Engine.Run(1.5f);
 		Assert.Equal("TheEnd", Levels.currentLevelName);

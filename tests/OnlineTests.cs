@@ -229,6 +229,8 @@ public class OnlineTests : Play
 		LevelLoad.loadOld = false;
 		XmlLevelHandler.init = false;
 		Load("levelEditor", 0.5f);
+		// TestTrial no longer holds this work; the upload saves it there for the way back.
+		File.WriteAllText(Path.Combine(data, "Levels", "TestTrial.xml"), "<level />");
 		Click("fileBarArrow");
 		Engine.Run(0.5f);
 		Click("uploadButton");
@@ -243,6 +245,11 @@ public class OnlineTests : Play
 		PlayToTheDoor();
 		Assert.Equal(server.Url + "user_levels/lvl1_mine.xml", Levels.currentLevelName);
 		Assert.True(Lvl.isSuccess);
+		Click("exitButton");
+		Engine.Run(0.5f);
+		Assert.Equal("levelEditor", Application.loadedLevelName);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Door"));
+		Assert.Equal("mine", Levels.currentLevelName);
 		OpenList();
 		Assert.Equal("mine", Shown());
 		Assert.True(Shows("\"to the door\"") && Shows("\"by alice\""));

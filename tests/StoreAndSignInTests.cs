@@ -56,9 +56,14 @@ public class StoreAndSignInTests : Play
 		Assert.True(Shows("\"LOGOUT\""));
 		Assert.True(MyGPG.ok);
 		Assert.Equal("alice", MyGPG.id);
+		// A match arrives, as the platform reports it.
+		MyGPG.OnGotMatch(null, false);
+		Engine.Frame();
+		Assert.True(Shows("matchButton"));
 		Click("LOGOUT");
 		Assert.True(Shows("\"LOGIN\""));
 		Assert.False(MyGPG.ok);
+		Assert.False(Shows("matchButton"));
 	}
 
 	[Fact]
