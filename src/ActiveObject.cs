@@ -313,6 +313,8 @@ public class ActiveObject : MonoBehaviour
 			
 			// Otherwise i will never knoy if the laser is still receiving from the old receiver
 			// if my last receiver lost my laseeer
+			if(lastReceiver != null && lastReceiver.GetComponent(typeof(LaserReceiver)))
+				((LaserReceiver)lastReceiver.GetComponent(typeof(LaserReceiver))).OnNoLaserReceiving();
 			lastReceiver = null;
 		}
 	}

@@ -67,7 +67,7 @@ public class Block : MonoBehaviour
 		
 		// rotating to overturn
 		if(isOverturing)
-			transform.RotateAround(transform.position, transform.right, (180/turningTime) * Time.fixedDeltaTime);
+			transform.RotateAround(transform.position, transform.right, (180/turningTime) * Time.deltaTime);
 		
 		// i can overturn the next blocks, if not did
 		if(isOverturing || isOverturned)

@@ -215,7 +215,7 @@ public class Global : MonoBehaviour
 
     public virtual float RR()
     {
-        return UnityEngine.Random.Range(-1, 1);
+        return UnityEngine.Random.Range(-1f, 1f);
     }
     
     /// <summary>

@@ -171,12 +171,15 @@ public class Language : MonoBehaviour
 		XmlNode node = null;
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), " + 1']");
+		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/following-sibling::language[1]/@type");
 		node = xRoot .SelectSingleNode (pathStr);
+		if (node == null)
+			return SystemLanguage.English;
 		
 		//DEVO TROVARE IL SYSTEM LANGUAGE CHE CORRISPONDA A node.InnerText
 		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(typeof(SystemLanguage));
-		// Finds the enum whose name equals the node text. English is returned when none matches.
+		// Finds the enum whose name equals the next language's type. English is returned after the
+		// last language, or when none matches.
 		while (enumerator.MoveNext())
 		{
 				SystemLanguage lang = (SystemLanguage) enumerator.Current;

@@ -55,14 +55,14 @@ public class LevelList : MonoBehaviour
 			startOffset = offset;
 			// Mouse Y is rescaled from screen pixels into the virtual GUI height, so a drag
 			// scrolls the same distance on any resolution.
-			startY = UnityEngine.Input.mousePosition.y / MyUtils.h * Screen.height;
+			startY = UnityEngine.Input.mousePosition.y / Screen.height * MyUtils.h;
 		}
 		
 		if (UnityEngine.Input.GetMouseButton(0))
 		{
 			// currentOffset keeps the drag distance since the press; OnGUI reads it to tell a tap
 			// from a scroll.
-			currentOffset = UnityEngine.Input.mousePosition.y / MyUtils.h * Screen.height - startY;
+			currentOffset = UnityEngine.Input.mousePosition.y / Screen.height * MyUtils.h - startY;
 			offset = startOffset + currentOffset;
 		}
 		

@@ -56,6 +56,7 @@ public class MatchMenu : MonoBehaviour
 			Levels.match = false;
 			Levels.matchWon = false;
 			Application.LoadLevel("Menu");
+			yield break;
 		}
 		internet_ok = MyUtils.CheckForInternetConnection();
 		Levels.isUserLevel = false;
@@ -91,6 +92,12 @@ public class MatchMenu : MonoBehaviour
 			
 			WWW www = new WWW(Global.serverUrl + "getGame.php" , form);
 			yield return www;
+			// A failed or empty answer is shown as no connection.
+			if (!string.IsNullOrEmpty(www.error) || string.IsNullOrEmpty(www.text)) {
+				internet_ok = false;
+				StartCoroutine(errMan());
+				yield break;
+			}
 			MyGPG.asa = www.text;
 			Debug.Log(www.text);
 			
@@ -134,6 +141,11 @@ public class MatchMenu : MonoBehaviour
 				
 				WWW www2 = new WWW(Global.serverUrl + "getGame.php" , form2);
 				yield return www2;
+				if (!string.IsNullOrEmpty(www2.error) || string.IsNullOrEmpty(www2.text)) {
+					internet_ok = false;
+					StartCoroutine(errMan());
+					yield break;
+				}
 				MyGPG.asa = www2.text;
 				Debug.Log(www2.text);
 				

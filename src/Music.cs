@@ -16,6 +16,7 @@ public class Music : MonoBehaviour
 	public Music()
 	{
 		old_played = -1;
+		rN = 1;
 	}
 
 	public virtual void Awake()
@@ -54,9 +55,9 @@ public class Music : MonoBehaviour
 			source.clip = songs[rS];
 			source.Play();
 			old_played = rS;
-			// rN, from 0 to 99, sets the strength and shape of the audio effect for the whole
-			// track.
-			rN = UnityEngine.Random.Range(0, 100);
+			// rN, from 1 to 99, sets the strength and shape of the audio effect for the whole
+			// track; it divides in OnAudioFilterRead, so it is never 0.
+			rN = UnityEngine.Random.Range(1, 100);
 		}
 	}
 

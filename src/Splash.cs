@@ -49,7 +49,7 @@ public float apparitionTime;
 				GUI.color = apparitionColor;
 			}
 		}
-		else{
+		else if(Time.timeSinceLevelLoad >= dissolveTime){
 			color = 1;
 			apparitionColor = GUI.color;
 			apparitionColor.a = color;

@@ -6,6 +6,7 @@ using System.Xml;
 using System.Linq;
 using System.IO;
 using System.Security;
+using System.Globalization;
 
 [Serializable]
 public class XmlLevelHandler: MonoBehaviour
@@ -80,6 +81,8 @@ public class XmlLevelHandler: MonoBehaviour
 			WWW www = new WWW (filename);
 			yield return www;
 			yield return null;
+			if (!string.IsNullOrEmpty (www.error))
+				yield break;
 			Debug.Log (www.text);
 			xmlDoc.LoadXml (www.text);
 		}
@@ -92,10 +95,10 @@ public class XmlLevelHandler: MonoBehaviour
 		// Each "element" node becomes one piece. posX, posY, rot and type must be present on every
 		// node, and a missing one throws before anything else of that node is set.
 		foreach (XmlNode n in node) {
-			// float.Parse and ToString use the current culture, so a file saved under a
-			// comma-decimal culture reads differently under another.
-			float posX = float.Parse (n.Attributes ["posX"].Value);
-			float posY = float.Parse (n.Attributes ["posY"].Value);
+			// Numbers are read and written with the invariant culture, so a file reads the same
+			// under every culture.
+			float posX = float.Parse (n.Attributes ["posX"].Value, CultureInfo.InvariantCulture);
+			float posY = float.Parse (n.Attributes ["posY"].Value, CultureInfo.InvariantCulture);
 			string rot = n.Attributes ["rot"].Value;
 			string type = n.Attributes ["type"].Value;
 
@@ -227,9 +230,9 @@ public class XmlLevelHandler: MonoBehaviour
 					// roomTargetX and roomTargetY are read only together with roomSpeed, since the
 					// saver writes all three only when the speed is non-zero.
 					if (n.Attributes ["roomSpeed"] != null) {
-						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomSpeed = float.Parse (n.Attributes ["roomSpeed"].Value);
-						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomTarget.x = float.Parse (n.Attributes ["roomTargetX"].Value);
-						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomTarget.y = float.Parse (n.Attributes ["roomTargetY"].Value);
+						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomSpeed = float.Parse (n.Attributes ["roomSpeed"].Value, CultureInfo.InvariantCulture);
+						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomTarget.x = float.Parse (n.Attributes ["roomTargetX"].Value, CultureInfo.InvariantCulture);
+						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomTarget.y = float.Parse (n.Attributes ["roomTargetY"].Value, CultureInfo.InvariantCulture);
 						((ActiveObject)gO.GetComponent (typeof(ActiveObject))).roomTarget.z = 0;
 					}
 
@@ -256,7 +259,9 @@ public class XmlLevelHandler: MonoBehaviour
 		while (tIndex < teleporters.length) {
 			tObject = (GameObject)teleporters [tIndex];
 			ActiveObject tActiveObject = (ActiveObject)tObject.GetComponent (typeof(ActiveObject));
-			tActiveObject.teleporterTarget = GameObject.Find ((string)teleporterTarget [tIndex]).transform;
+			GameObject tTarget = GameObject.Find ((string)teleporterTarget [tIndex]);
+			if (tTarget)
+				tActiveObject.teleporterTarget = tTarget.transform;
 			tIndex++;
 		}
 
@@ -306,17 +311,17 @@ public class XmlLevelHandler: MonoBehaviour
 						// rot is a Vector3 string such as "(0.0, 90.0, 0.0)". Stripping the
 						// brackets and splitting on ',' gives the x, y and z angles.
 						rotB = rot.Replace ("(", string.Empty).Replace (")", string.Empty).Split ("," [0]);
-						var x = float.Parse (rotB [0]);
+						var x = float.Parse (rotB [0], CultureInfo.InvariantCulture);
 						var tmp = theRotation.eulerAngles;
 						tmp.x = x;
 						theRotation.eulerAngles = tmp;
 					
-						var y = float.Parse (rotB [1]);
+						var y = float.Parse (rotB [1], CultureInfo.InvariantCulture);
 						var tmp2 = theRotation.eulerAngles;
 						tmp2.y = y;
 						theRotation.eulerAngles = tmp2;
 					
-						var z2 = float.Parse (rotB [2]);
+						var z2 = float.Parse (rotB [2], CultureInfo.InvariantCulture);
 						var tmp3 = theRotation.eulerAngles;
 						tmp3.z = z2;
 						theRotation.eulerAngles = tmp3;
@@ -336,17 +341,17 @@ public class XmlLevelHandler: MonoBehaviour
 
 						if (!string.IsNullOrEmpty (rot)) {
 							rotB = rot.Replace ("(", string.Empty).Replace (")", string.Empty).Split ("," [0]);
-							var x = float.Parse (rotB [0]);
+							var x = float.Parse (rotB [0], CultureInfo.InvariantCulture);
 							var tmp = theRotation.eulerAngles;
 							tmp.x = x;
 							theRotation.eulerAngles = tmp;
 						
-							var y = float.Parse (rotB [1]);
+							var y = float.Parse (rotB [1], CultureInfo.InvariantCulture);
 							var tmp2 = theRotation.eulerAngles;
 							tmp2.y = y;
 							theRotation.eulerAngles = tmp2;
 						
-							var z2 = float.Parse (rotB [2]);
+							var z2 = float.Parse (rotB [2], CultureInfo.InvariantCulture);
 							var tmp3 = theRotation.eulerAngles;
 							tmp3.z = z2;
 							theRotation.eulerAngles = tmp3;
@@ -362,17 +367,17 @@ public class XmlLevelHandler: MonoBehaviour
 
 				if (!string.IsNullOrEmpty (rot)) {
 					rotB = rot.Replace ("(", string.Empty).Replace (")", string.Empty).Split ("," [0]);
-					var x = float.Parse (rotB [0]);
+					var x = float.Parse (rotB [0], CultureInfo.InvariantCulture);
 					var tmp = theRotation.eulerAngles;
 					tmp.x = x;
 					theRotation.eulerAngles = tmp;
 		
-					var y = float.Parse (rotB [1]);
+					var y = float.Parse (rotB [1], CultureInfo.InvariantCulture);
 					var tmp2 = theRotation.eulerAngles;
 					tmp2.y = y;
 					theRotation.eulerAngles = tmp2;
 		
-					var z2 = float.Parse (rotB [2]);
+					var z2 = float.Parse (rotB [2], CultureInfo.InvariantCulture);
 					var tmp3 = theRotation.eulerAngles;
 					tmp3.z = z2;
 					theRotation.eulerAngles = tmp3;
@@ -422,9 +427,9 @@ public class XmlLevelHandler: MonoBehaviour
 		XmlAttribute newTypeAttribute = xmlDoc.CreateAttribute ("type");
 		newTypeAttribute.Value = type;
 		XmlAttribute newPosXAttribute = xmlDoc.CreateAttribute ("posX");
-		newPosXAttribute.Value = posX.ToString ();
+		newPosXAttribute.Value = posX.ToString (CultureInfo.InvariantCulture);
 		XmlAttribute newPosYAttribute = xmlDoc.CreateAttribute ("posY");
-		newPosYAttribute.Value = posY.ToString ();
+		newPosYAttribute.Value = posY.ToString (CultureInfo.InvariantCulture);
 		XmlAttribute newRotAttribute = xmlDoc.CreateAttribute ("rot");
 		// The Vector3 string written here is the "(x, y, z)" form that InstantiateElement parses
 		// back.
@@ -488,15 +493,15 @@ public class XmlLevelHandler: MonoBehaviour
 		// only for Rooms: roomSpeed, roomTarget
 		if (eE.roomSpeed != 0) {
 			XmlAttribute newRoomSpeedAttribute = xmlDoc.CreateAttribute ("roomSpeed");
-			newRoomSpeedAttribute.Value = eE.roomSpeed.ToString ();
+			newRoomSpeedAttribute.Value = eE.roomSpeed.ToString (CultureInfo.InvariantCulture);
 			newElement.SetAttributeNode (newRoomSpeedAttribute);				
 
 			XmlAttribute newRoomTargetXAttribute = xmlDoc.CreateAttribute ("roomTargetX");
-			newRoomTargetXAttribute.Value = eE.roomTarget.x.ToString ();
+			newRoomTargetXAttribute.Value = eE.roomTarget.x.ToString (CultureInfo.InvariantCulture);
 			newElement.SetAttributeNode (newRoomTargetXAttribute);		
 
 			XmlAttribute newRoomTargetYAttribute = xmlDoc.CreateAttribute ("roomTargetY");
-			newRoomTargetYAttribute.Value = eE.roomTarget.y.ToString ();
+			newRoomTargetYAttribute.Value = eE.roomTarget.y.ToString (CultureInfo.InvariantCulture);
 			newElement.SetAttributeNode (newRoomTargetYAttribute);		
 		}
 

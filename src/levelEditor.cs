@@ -253,12 +253,13 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			}
 			UnityEngine.Vector3 mousePosition = UnityEngine.Input.mousePosition;
 			// A press only counts as an editor click when it is left of the item panel, below the
-			// file bar, outside the two fixed top-left areas, and made with at most one finger.
+			// file bar, outside the property panel at the bottom left and the mode button at the top
+			// left, and made with at most one finger.
 			// The panel bounds move with itemsOffset and fileOffset, so a click inside an open
 			// panel is ignored here and left to OnGUI. Example: with the item panel closed
 			// (itemsOffset -270) the right bound is the full screen width; with it open (0) it
 			// shrinks by 270 of MyUtils.w.
-			if (UnityEngine.Input.GetMouseButtonDown(0) && mousePosition.x < UnityEngine.Screen.width - (270 + itemsOffset) / MyUtils.w * UnityEngine.Screen.width && mousePosition.y < UnityEngine.Screen.height - (78 + fileOffset) / MyUtils.h * UnityEngine.Screen.height && (mousePosition.y > 72 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 281 / MyUtils.w * UnityEngine.Screen.width) && (mousePosition.y < 78 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 141 / MyUtils.w * UnityEngine.Screen.width) && UnityEngine.Input.touchCount <= 1) {
+			if (UnityEngine.Input.GetMouseButtonDown(0) && mousePosition.x < UnityEngine.Screen.width - (270 + itemsOffset) / MyUtils.w * UnityEngine.Screen.width && mousePosition.y < UnityEngine.Screen.height - (78 + fileOffset) / MyUtils.h * UnityEngine.Screen.height && (mousePosition.y > 72 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 281 / MyUtils.w * UnityEngine.Screen.width) && (mousePosition.y < UnityEngine.Screen.height - 78 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 141 / MyUtils.w * UnityEngine.Screen.width) && UnityEngine.Input.touchCount <= 1) {
 				// Clicking into the level collapses whichever panel is fully open.
 				if (fileOffset == 0) {
 					fileCurrentSpeed = 0f - fileOpenSpeed;
@@ -999,6 +1000,9 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			byte[] bytes = null;
 			bytes = myTexture2D.EncodeToPNG();
 			UnityEngine.Camera.main.targetTexture = null;
+			UnityEngine.RenderTexture.active = null;
+			UnityEngine.Object.Destroy(scrshootTexture);
+			UnityEngine.Object.Destroy(myTexture2D);
 			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
 			string filename = (string)RuntimeServices.op_Addition(Levels.currentLevelName, ".xml");
 			string path = (string)RuntimeServices.op_Addition((string)RuntimeServices.op_Addition(UnityEngine.Application.persistentDataPath, "/Levels/"), filename);

@@ -217,6 +217,17 @@ public class CampaignTests : Play
 		Assert.False(tesla.IsOn());
 		Punch();
 		Assert.True(tesla.IsOn());
+		// The moving room carries the laser off the receiver, and its beam then hits nothing.
+		StartUser("<element id=\"1\" type=\"Room\" posX=\"3\" posY=\"2\" rot=\"(0.0, 0.0, 0.0)\" roomSpeed=\"0.02\" roomTargetX=\"20\" roomTargetY=\"2\" />"
+			+ "<element id=\"2\" type=\"Laser\" posX=\"0.5\" posY=\"-0.12\" rot=\"(90.0, 0.0, 0.0)\" />"
+			+ "<element id=\"5\" type=\"BridgeEmitter\" posX=\"30\" posY=\"-2.18\" rot=\"(270.0, 0.0, 0.0)\" defaultActive=\"\" />"
+			+ "<element id=\"6\" type=\"LaserReceiver\" posX=\"0.5\" posY=\"-2.18\" rot=\"(270.0, 0.0, 0.0)\" inverse=\"\" rTarget=\"5\" />"
+			+ "<element id=\"0\" type=\"Player\" posX=\"2.5\" posY=\"0.1\" rot=\"(0.0, 0.0, 0.0)\" />");
+		ActiveObject lit = (ActiveObject)GameObject.Find("5").GetComponent(typeof(ActiveObject));
+		Assert.True(lit.IsOn());
+		Engine.Run(1.5f);
+		Assert.True(GameObject.Find("2").transform.position.x > 1);
+		Assert.False(lit.IsOn());
 	}
 
 	[Fact]
@@ -357,6 +368,7 @@ public class CampaignTests : Play
 	[Fact]
 	public void TheLoaderReadsRotationsLengthsReceiversRoomsAndTexts()
 	{
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		StartUser("<element id=\"1\" type=\"Room\" posX=\"3\" posY=\"2\" rot=\"(0.0, 0.0, 0.0)\" roomSpeed=\"0.1\" roomTargetX=\"9\" roomTargetY=\"4\" />"
 			+ "<element id=\"2\" type=\"Room\" posX=\"30\" posY=\"2\" rot=\"(0.0, 0.0, 0.0)\" />"
 			+ "<element id=\"3\" type=\"Bridge\" posX=\"0\" posY=\"-5\" rot=\"(0.0, 0.0, 180.0)\" length=\"4\" />"
@@ -364,6 +376,7 @@ public class CampaignTests : Play
 			+ "<element id=\"5\" type=\"LaserReceiver\" posX=\"0.5\" posY=\"0.12\" rot=\"(270.0, 180.0, 0.0)\" inverse=\"1\" rTarget=\"1\" />"
 			+ "<element id=\"6\" type=\"LaserReceiver\" posX=\"1.5\" posY=\"0.12\" rot=\"(270.0, 180.0, 0.0)\" inverse=\"\" rTarget=\"2\" defaultActive=\"\" />"
 			+ "<element id=\"7\" type=\"Text\" posX=\"0\" posY=\"0\" rot=\"\" textRef=\"tutorial2\" />"
+			+ "<element id=\"9\" type=\"Teleporter\" posX=\"20\" posY=\"0.12\" rot=\"(270.0, 180.0, 0.0)\" target=\"99\" />"
 			+ "<element id=\"8\" type=\"Text\" posX=\"0\" posY=\"0\" rot=\"\"><![CDATA[Mind &lt;the&gt; gap]]></element>"
 			+ "<element id=\"0\" type=\"Player\" posX=\"2\" posY=\"0.1\" rot=\"(0.0, 90.0, 0.0)\" />");
 		Assert.Empty(Engine.errors);

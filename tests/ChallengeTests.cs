@@ -218,6 +218,20 @@ public class ChallengeTests : Play
 	[Fact]
 	public void WithoutSignInOrConnectionTheMatchScreenGoesBackToTheMenu()
 	{
+		// A server that answers Hi.html but fails the game's request.
+		Challenge(30);
+		System.Net.HttpListener hi = new System.Net.HttpListener();
+		hi.Prefixes.Add(Global.serverUrl = "http://127.0.0.1:" + OnlineTests.FreePort() + "/");
+		hi.Start();
+		System.Threading.Tasks.Task.Run(() => { while (true) { System.Net.HttpListenerContext c = hi.GetContext(); c.Response.StatusCode = c.Request.Url.AbsolutePath.EndsWith("Hi.html") ? 200 : 500; c.Response.Close(); } });
+		BobOpensTheMatch();
+		hi.Stop();
+		Global.serverUrl = server.Url;
+		Assert.True(Shows("\"No connection\""));
+		Click("okButton");
+		Engine.Run(0.1f);
+		Assert.Equal("Menu", Application.loadedLevelName);
+		Environment.SetEnvironmentVariable("GAME_PLAYER", null);
 		Load("matchMenu");
 		Assert.True(Shows("\"Not signed in\""));
 		Click("okButton");

@@ -111,7 +111,8 @@ public class EditorTests : Play
 		Near(new Vector3(-2.88f, 2, 0), laser.transform.position);
 		Near(Vector3.right, laser.transform.forward);
 		Assert.Equal(room.transform, laser.transform.parent.parent);
-		GameObject hexagon = Place("Hexagon", 0.5f, 2);
+		// Placed near the left edge, below the mode button.
+		GameObject hexagon = Place("Hexagon", Camera.main.ScreenToWorldPoint(new Vector3(100, 250, 0)).x, 2);
 		Near(room.transform.position, hexagon.transform.position);
 		Assert.Equal(room.transform, hexagon.transform.parent);
 
@@ -308,6 +309,25 @@ public class EditorTests : Play
 		Assert.Equal(new[] { "Door", "Player", "Room" }, Types());
 		Assert.Equal(0.1f, Element(GameObject.FindWithTag("Room")).roomSpeed);
 		Assert.Empty(Engine.errors);
+
+		// On a 1600x1000 screen a drag of 100 pixels scrolls the list by 50 GUI units.
+		for (int i = 0; i < 7; i++)
+			File.WriteAllText(LevelFile("more" + i), "<level />");
+		FileBar("loadButton");
+		Engine.Run(0.2f);
+		Screen.width = 1600;
+		Screen.height = 1000;
+		try
+		{
+			Engine.Down(800, 600);
+			Engine.Move(800, 500);
+			Assert.Equal(50, ((LevelList)Camera.main.GetComponent(typeof(LevelList))).offset, 3);
+		}
+		finally
+		{
+			Screen.width = 800;
+			Screen.height = 500;
+		}
 	}
 
 	[Fact]
@@ -386,9 +406,11 @@ public class EditorTests : Play
 		Element(receiver).receiverInverse = true;
 		var saved = EditorElement.elements.Cast<GameObject>().Where(g => Element(g).type != "Player").ToDictionary(g => Element(g).id, g => new { Element(g).type, g.transform.position, g.transform.eulerAngles });
 		int[] ids = new[] { room, bridge, words, a, b, emitter, receiver }.Select(g => Element(g).id).ToArray();
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
 		FileBar("saveButton");
 		Type("all");
 		Click("yes");
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 
 		FileBar("newButton");
 		Click("menuExitYes");

@@ -75,6 +75,7 @@ public class MenuTests : Play
 	public void OptionsToggleAudioAndLanguageAndKeepThem()
 	{
 		Load("options");
+		Assert.Equal(SystemLanguage.Italian, Language.nextLanguage());
 		Click("ON");
 		Assert.True(Shows("\"OFF\""));
 		Assert.Equal(0, AudioListener.volume);
@@ -85,6 +86,7 @@ public class MenuTests : Play
 		Load("options");
 		Assert.True(Shows("\"OFF\""));
 		Assert.True(Shows("\"Italiano\""));
+		Assert.Equal(SystemLanguage.English, Language.nextLanguage());
 		Click("Italiano");
 		Assert.True(Shows("\"English\""));
 		Assert.True(Shows("\"Options\""));

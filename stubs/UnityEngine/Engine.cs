@@ -137,6 +137,7 @@ namespace UnityEngine
 		{
 			if (o.destroyed) return;
 			GameObject g = o as GameObject;
+			if (g == null && !(o is Component)) { o.destroyed = true; return; }
 			foreach (Component c in g != null ? g.components.ToArray() : new[] { (Component)o })
 				if (c is MonoBehaviour && ((MonoBehaviour)c).awoken && !c.destroyed) Send(c, "OnDestroy");
 			if (g != null) {
