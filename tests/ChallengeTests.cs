@@ -218,8 +218,8 @@ public class ChallengeTests : Play
 	[Fact]
 	public void WithoutSignInOrConnectionTheMatchScreenGoesBackToTheMenu()
 	{
-		// A server that answers Hi.html but fails the game's request.
 		Challenge(30);
+		// A server that answers Hi.html but fails the game's request.
 		System.Net.HttpListener hi = new System.Net.HttpListener();
 		hi.Prefixes.Add(Global.serverUrl = "http://127.0.0.1:" + OnlineTests.FreePort() + "/");
 		hi.Start();
