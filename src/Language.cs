@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Xml;
-using UnityScript.Lang;
 using System;
-using Boo.Lang.Runtime;
-using Boo.Lang;
 
 [Serializable]
 public class Language : MonoBehaviour
@@ -37,13 +34,13 @@ public class Language : MonoBehaviour
 
 		// The language enum is concatenated as its name. The path tries the loaded scene name
 		// first and then Levels.currentLevelName.
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Application.loadedLevelName), "']/text[@name='"), key), "']");
+		string pathStr = "descendant::language[@type='" + global.language + "']/level[@name='" + Application.loadedLevelName + "']/text[@name='" + key + "']";
 		node = xRoot .SelectSingleNode (pathStr);
-		if (RuntimeServices.EqualityOperator(node, null))
+		if (node == null)
 		{
-			pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Levels.currentLevelName), "']/text[@name='"), key), "']");
+			pathStr = "descendant::language[@type='" + global.language + "']/level[@name='" + Levels.currentLevelName + "']/text[@name='" + key + "']";
 			node = xRoot .SelectSingleNode (pathStr);
-			if (RuntimeServices.EqualityOperator(node, null))
+			if (node == null)
 			{
 				// A missing translation shows the key itself rather than an empty string.
 				return key;
@@ -62,10 +59,10 @@ public class Language : MonoBehaviour
 		XmlNode node = null;
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		//the new path 
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/global/text[@name='"), key), "']");
+		string pathStr = "descendant::language[@type='" + global.language + "']/global/text[@name='" + key + "']";
 		node = xRoot .SelectSingleNode (pathStr);
 
-		if (!RuntimeServices.EqualityOperator(node, null))
+		if (node != null)
 		{
 			return node.InnerText;
 		}
@@ -84,9 +81,9 @@ public class Language : MonoBehaviour
 		XmlNode xRoot = xmlDoc.DocumentElement;
 
 		// component is appended as a child path under the msg element.
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/msg[@name='"), key), "']/"), component);
+		string pathStr = "descendant::language[@type='" + global.language + "']/msg[@name='" + key + "']/" + component;
 		node = xRoot .SelectSingleNode (pathStr);
-		if (!RuntimeServices.EqualityOperator(node, null))
+		if (node != null)
 		{
 			return node.InnerText;
 		}
@@ -109,30 +106,21 @@ public class Language : MonoBehaviour
 		//get the DOM document
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		//a path to all text nodes
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/level[@name='"), Application.loadedLevelName), "']/text");
+		string pathStr = "descendant::language[@type='" + global.language + "']/level[@name='" + Application.loadedLevelName + "']/text";
 
 		nodeList = xRoot .SelectNodes (pathStr);
 
 		//if non ci stanno le cazzo di stringhe
-		if (RuntimeServices.EqualityOperator(nodeList, null))
+		if (nodeList == null)
 		{
 			return null;
 		}
 		else {
 			//scorro i nodi e aggiungo ad un Array i loro nomi
-			System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(nodeList);
-			while (enumerator.MoveNext())
+			foreach (XmlNode node in nodeList)
 			{
-				object o = enumerator.Current;
-				
-				if (!(o is XmlNode))
-				{
-					o = RuntimeServices.Coerce(o, typeof(XmlNode));
-				}
-				XmlNode node = (XmlNode)o;
 				// Every text element must carry a name attribute; otherwise the lookup throws.
 				temp.Push(node.Attributes["name"].Value);
-				UnityRuntimeServices.Update(enumerator, node);
 			}
 
 			return temp;
@@ -150,9 +138,9 @@ public class Language : MonoBehaviour
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		
 		// key is compared with the type attribute, which holds SystemLanguage enum names.
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", key), "']");
+		string pathStr = "descendant::language[@type='" + key + "']";
 		node = xRoot .SelectSingleNode (pathStr);
-		if (RuntimeServices.EqualityOperator(node, null))
+		if (node == null)
 		{
 			return false;
 		}
@@ -171,18 +159,16 @@ public class Language : MonoBehaviour
 		XmlNode node = null;
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']/following-sibling::language[1]/@type");
+		string pathStr = "descendant::language[@type='" + global.language + "']/following-sibling::language[1]/@type";
 		node = xRoot .SelectSingleNode (pathStr);
 		if (node == null)
 			return SystemLanguage.English;
 		
 		//DEVO TROVARE IL SYSTEM LANGUAGE CHE CORRISPONDA A node.InnerText
-		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(typeof(SystemLanguage));
 		// Finds the enum whose name equals the next language's type. English is returned after the
 		// last language, or when none matches.
-		while (enumerator.MoveNext())
+		foreach (SystemLanguage lang in Enum.GetValues(typeof(SystemLanguage)))
 		{
-				SystemLanguage lang = (SystemLanguage) enumerator.Current;
 				if (lang.ToString() == node.InnerText)
 				{
 						return lang;
@@ -201,7 +187,7 @@ public class Language : MonoBehaviour
 		XmlNode node = null;
 		XmlNode xRoot = xmlDoc.DocumentElement;
 		
-		string pathStr = RuntimeServices.op_Addition(RuntimeServices.op_Addition("descendant::language[@type='", global.language), "']");
+		string pathStr = "descendant::language[@type='" + global.language + "']";
 		node = xRoot .SelectSingleNode (pathStr);
 		
 		// Returns the display name stored on the current language's element. It throws if that

@@ -1,6 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 
 
 [Serializable]
@@ -712,7 +710,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				}
 				if (MyButton(new UnityEngine.Rect(292.5f, 4 + fileOffset, 65f, 65f), saveButton, "save", -UnityEngine.Vector2.up)) {
 					// A level needs at least one Door to be saved, tested or uploaded.
-					if (UnityScript.Lang.Extensions.get_length(UnityEngine.GameObject.FindGameObjectsWithTag("Door")) > 0) {
+					if (UnityEngine.GameObject.FindGameObjectsWithTag("Door").Length > 0) {
 						if (Levels.currentLevelName == string.Empty) {
 							askLevelName = true;
 						} else {
@@ -724,7 +722,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 					}
 				}
 				if (MyButton(new UnityEngine.Rect(367.5f, 4 + fileOffset, 65f, 65f), saveAsButton, "saveas", -UnityEngine.Vector2.up)) {
-					if (UnityScript.Lang.Extensions.get_length(UnityEngine.GameObject.FindGameObjectsWithTag("Door")) > 0) {
+					if (UnityEngine.GameObject.FindGameObjectsWithTag("Door").Length > 0) {
 						askLevelName = true;
 					} else {
 						StartCoroutine_Auto(Dialog.ShowDialog("EditorNoDoor"));
@@ -733,7 +731,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				// Test play saves to "TestTrial" the same way, so coming back to the editor
 				// reloads the unsaved work.
 				if (MyButton(new UnityEngine.Rect(442.5f, 4 + fileOffset, 65f, 65f), tryButton, "try", -UnityEngine.Vector2.up)) {
-					if (UnityScript.Lang.Extensions.get_length(UnityEngine.GameObject.FindGameObjectsWithTag("Door")) > 0) {
+					if (UnityEngine.GameObject.FindGameObjectsWithTag("Door").Length > 0) {
 						Levels.oldCurrentLevelName = Levels.currentLevelName;
 						Levels.currentLevelName = "TestTrial";
 						Save();
@@ -744,7 +742,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 					}
 				}
 				if (MyButton(new UnityEngine.Rect(517.5f, 4 + fileOffset, 65f, 65f), uploadButton, "upload", -UnityEngine.Vector2.up)) {
-					if (UnityScript.Lang.Extensions.get_length(UnityEngine.GameObject.FindGameObjectsWithTag("Door")) > 0) {
+					if (UnityEngine.GameObject.FindGameObjectsWithTag("Door").Length > 0) {
 						uploadScreen = true;
 						uploadname = Levels.currentLevelName;
 						desc = string.Empty;
@@ -874,17 +872,9 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 	public virtual void Save()
 	{
 		XmlLevelHandler.XmlSaveInit();
-		UnityEngine.GameObject gameObject = default(UnityEngine.GameObject);
-		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(EditorElement.elements);
-		while (enumerator.MoveNext()) {
-			object current = enumerator.Current;
-			if (!(current is UnityEngine.GameObject)) {
-				current = RuntimeServices.Coerce(current, typeof(UnityEngine.GameObject));
-			}
-			gameObject = (UnityEngine.GameObject)current;
-			if ((bool)(gameObject as UnityEngine.Object)) {
-				XmlLevelHandler.XmlAddElement(((EditorElement)(gameObject.GetComponent(typeof(EditorElement)) as EditorElement)).id, ((EditorElement)(gameObject.GetComponent(typeof(EditorElement)) as EditorElement)).type, gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.rotation, (EditorElement)(gameObject.GetComponent(typeof(EditorElement)) as EditorElement), (bool)((ActiveObject)(gameObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object));
-				UnityRuntimeServices.Update(enumerator, (object)gameObject);
+		foreach (UnityEngine.GameObject element in EditorElement.elements) {
+			if ((bool)element) {
+				XmlLevelHandler.XmlAddElement(((EditorElement)element.GetComponent(typeof(EditorElement))).id, ((EditorElement)element.GetComponent(typeof(EditorElement))).type, element.transform.position.x, element.transform.position.y, element.transform.rotation, (EditorElement)element.GetComponent(typeof(EditorElement)), (bool)element.GetComponent(typeof(ActiveObject)));
 			}
 		}
 		XmlLevelHandler.XmlSave(Levels.currentLevelName);
@@ -1004,8 +994,8 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			UnityEngine.Object.Destroy(scrshootTexture);
 			UnityEngine.Object.Destroy(myTexture2D);
 			System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
-			string filename = (string)RuntimeServices.op_Addition(Levels.currentLevelName, ".xml");
-			string path = (string)RuntimeServices.op_Addition((string)RuntimeServices.op_Addition(UnityEngine.Application.persistentDataPath, "/Levels/"), filename);
+			string filename = Levels.currentLevelName + ".xml";
+			string path = UnityEngine.Application.persistentDataPath + "/Levels/" + filename;
 			byte[] levelData;
 			if (System.IO.File.Exists(path)) {
 				xmlDoc.Load(path);
@@ -1023,7 +1013,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			form.AddBinaryData("file", levelData, filename, "text/xml");
 			form.AddField("image", "image");
 			form.AddBinaryData("image", bytes, "image.png", "image/png");
-			UnityEngine.WWW w = new UnityEngine.WWW((string)RuntimeServices.op_Addition(Global.serverUrl, "loadLevel.php"), form);
+			UnityEngine.WWW w = new UnityEngine.WWW(Global.serverUrl + "loadLevel.php", form);
 			yield return w;
 			UnityEngine.Debug.Log((object)w.text);
 			MyGPG.asa = w.text;
@@ -1057,10 +1047,10 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			// name in oldCurrentLevelName and the work in "TestTrial" for the return to the editor.
 			Levels.currentLevelName = "TestTrial";
 			Save();
-			Levels.currentLevelName = (string)RuntimeServices.op_Addition((string)RuntimeServices.op_Addition(Global.serverUrl, "user_levels/"), mylfilename);
+			Levels.currentLevelName = Global.serverUrl + "user_levels/" + mylfilename;
 			Levels.onlineId = mylid;
 			Levels.liked = 0;
-			UnityEngine.Debug.Log((object)RuntimeServices.op_Addition("id=", (object)Levels.onlineId));
+			UnityEngine.Debug.Log("id=" + Levels.onlineId);
 			UnityEngine.Application.LoadLevel("Level");
 		}
 	}
