@@ -76,8 +76,6 @@ public class LevelList : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		LevelList self = this;
-
 		MyUtils.Resize();
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
 
@@ -90,8 +88,7 @@ public class LevelList : MonoBehaviour
 				GUI.Label(new Rect(MyUtils.w / 2 - 150, y, 300, 50), fileNames[i].ToString(), global.whiteScoreStyle);
 			else
 			{
-				LevelList self1 = this;
-				if (self1.Button(new Rect(MyUtils.w / 2 - 150, y, 300, 50), (string)fileNames[i], global.whiteScoreStyle))
+				if (Button(new Rect(MyUtils.w / 2 - 150, y, 300, 50), (string)fileNames[i], global.whiteScoreStyle))
 				{
 					// A press that moved 5 units or more counts as a scroll, not a pick.
 					if (!(Mathf.Abs(currentOffset) >= 5))
@@ -109,7 +106,7 @@ public class LevelList : MonoBehaviour
 		// The border is drawn after the rows so it covers rows scrolled beyond the band.
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), bgBorder);
 		GUI.Label(new Rect(325, 57, 150, 38), Language.localizedGlobalText("loadlevel"), global.gtScoreStyle);
-		if (self.MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}

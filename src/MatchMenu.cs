@@ -200,13 +200,11 @@ public class MatchMenu : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MatchMenu self = this;
-
 		MyUtils.Resize();
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
 		if (internet_ok && MyGPG.ok)
 		{
-			if (self.MultitouchButtonUp(new Rect(212, 372, 76, 68), global.backButton, global.backButtonPressed))
+			if (MultitouchButtonUp(new Rect(212, 372, 76, 68), global.backButton, global.backButtonPressed))
 			{
 				if (MyGPG.myMatch.Status == TurnBasedMatch.MatchStatus.Complete)
 					Back();
@@ -220,7 +218,7 @@ public class MatchMenu : MonoBehaviour
 			GUI.Label(new Rect(400, 115, 200, 25), "by " + c_level.author, descStyle);
 
 			GUI.DrawTexture(new Rect(118, 148, 204, 204), global.whiteMat.mainTexture, ScaleMode.ScaleAndCrop);
-			if (self.MultitouchButtonUp(new Rect(120, 150, 200, 200),c_level.image, c_level.image))
+			if (MultitouchButtonUp(new Rect(120, 150, 200, 200),c_level.image, c_level.image))
 			{
 				// A completed match can't be replayed from its image.
 				if (MyGPG.myMatch.Status != TurnBasedMatch.MatchStatus.Complete)
@@ -244,7 +242,7 @@ public class MatchMenu : MonoBehaviour
 			{
 				GUI.Label(new Rect(360, 145, 200, 25), opponent + " " + MyUtils.TimeToString(opponentTime), descStyle);
 				GUI.Label(new Rect(360, 170, 200, 150), c_level.description, descStyle);
-				if (self.MultitouchButtonUp(new Rect(355, 366, 90, 80), global.continueButton, global.continueButtonPressed))
+				if (MultitouchButtonUp(new Rect(355, 366, 90, 80), global.continueButton, global.continueButtonPressed))
 				{
 					PlayLevel();
 				}
@@ -257,11 +255,11 @@ public class MatchMenu : MonoBehaviour
 			GUI.DrawTexture(new Rect(200, 191.6f, 400, 116.8f), menuExitBG);
 			GUI.Label(new Rect(MyUtils.w / 2 - 125 , 215.6f, 250, 38), Language.localizedGlobalText("resign"), Global.global.gtScoreStyle);
 
-			if (self.MultitouchButtonUp(new Rect(MyUtils.w / 2 - 83 - 49, 261.6f, 98, 90), menuExitNo, menuExitNoPressed))
+			if (MultitouchButtonUp(new Rect(MyUtils.w / 2 - 83 - 49, 261.6f, 98, 90), menuExitNo, menuExitNoPressed))
 			{
 				inExit = false;
 			}
-			if (self.MultitouchButtonUp(new Rect(MyUtils.w / 2 + 83 - 49, 261.6f, 98, 90), menuExitYes, menuExitYesPressed))
+			if (MultitouchButtonUp(new Rect(MyUtils.w / 2 + 83 - 49, 261.6f, 98, 90), menuExitYes, menuExitYesPressed))
 			{
 				Back();
 			}

@@ -62,8 +62,6 @@ public class Menu : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		Menu gg = this;
-			
 		MyUtils.Resize();
 		// Fade-in: alpha grows linearly over dissolveTime; for example at 0.15 s with 0.3 s it is
 		// 0.5.
@@ -83,16 +81,16 @@ public class Menu : MonoBehaviour
 		}
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
 		// The main buttons are disabled while the exit dialog is open.
-		if (gg.Button(new Rect(276, 148, 248, 248), playButton, playButtonPressed, style, !inExit))
+		if (Button(new Rect(276, 148, 248, 248), playButton, playButtonPressed, style, !inExit))
 			UnityEngine.Application.LoadLevel("menuLevel");
 		
-		if (gg.Button(new Rect(477, 250, 160, 160), helpButton, helpButtonPressed, style, !inExit))
+		if (Button(new Rect(477, 250, 160, 160), helpButton, helpButtonPressed, style, !inExit))
 			UnityEngine.Application.LoadLevel("menuOnline");
-		if (gg.Button(new Rect(163, 250, 160, 160), optionButton, optionButtonPressed, style, !inExit))
+		if (Button(new Rect(163, 250, 160, 160), optionButton, optionButtonPressed, style, !inExit))
 			UnityEngine.Application.LoadLevel("options");
-		if (gg.Button(new Rect(76, 210, 124, 124), creditsButton, creditsButtonPressed, style, !inExit))
+		if (Button(new Rect(76, 210, 124, 124), creditsButton, creditsButtonPressed, style, !inExit))
 			UnityEngine.Application.LoadLevel("credits");
-		if (gg.Button(new Rect(600, 210, 124, 124), exitButton, exitButtonPressed, style, !inExit))
+		if (Button(new Rect(600, 210, 124, 124), exitButton, exitButtonPressed, style, !inExit))
 			Exit();
 		// The purchase button is hidden once the NoAds pref is nonzero.
 		if (PlayerPrefs.GetInt("NoAds", 0) == 0)
@@ -108,11 +106,11 @@ public class Menu : MonoBehaviour
 			GUI.DrawTexture(new Rect(200, 191.6f, 400, 116.8f), menuExitBG);
 			GUI.Label(new Rect(MyUtils.w / 2 - 125 , 215.6f, 250, 38), Language.localizedGlobalText("suretoexit"), Global.global.gtScoreStyle);
 
-			if (gg.Button(new Rect(MyUtils.w / 2 - 83 - 49, 261.6f, 98, 90), menuExitNo, menuExitNoPressed, style, true))
+			if (Button(new Rect(MyUtils.w / 2 - 83 - 49, 261.6f, 98, 90), menuExitNo, menuExitNoPressed, style, true))
 			{
 				inExit = false;
 			}
-			if (gg.Button(new Rect(MyUtils.w / 2 + 83 - 49, 261.6f, 98, 90), menuExitYes, menuExitYesPressed, style, true))
+			if (Button(new Rect(MyUtils.w / 2 + 83 - 49, 261.6f, 98, 90), menuExitYes, menuExitYesPressed, style, true))
 			{
 				Application.Quit();
 			}

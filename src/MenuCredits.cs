@@ -25,12 +25,10 @@ public class MenuCredits : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MenuCredits self = this;
-
 		MyUtils.Resize();
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
 		GUI.Label(new Rect(325, 57, 150, 38), Language.localizedText("title"), global.gtScoreStyle);
-		if (self.MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}
@@ -38,7 +36,7 @@ public class MenuCredits : MonoBehaviour
 		GUI.Label(new Rect(50, 120, 700, 200), Language.localizedText("text"), style);
 		// The clickable text opens the web site in the system browser; it plays the click sound
 		// first.
-		if (self.Button(new Rect(50, 320, 700, 50), "www.studio.example", style))
+		if (Button(new Rect(50, 320, 700, 50), "www.studio.example", style))
 		{
 			UnityEngine.Application.OpenURL("http://www.studio.example");
 		}

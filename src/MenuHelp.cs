@@ -32,18 +32,16 @@ public class MenuHelp : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MenuHelp menu;
-		menu = this;
 		MyUtils.Resize();
 		// The texture reaches 100 units past each side so wider screens, where the virtual area is
 		// centred, show no bare bars.
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), background);
-		GUI.Label(new Rect((float) 325, (float) 57, (float) 150, (float) 38), Language.localizedText("title"), global.gtScoreStyle);
-		if (menu.MultitouchButtonUp(new Rect((float) 362, (float) 372, (float) 76, (float) 68), global.backButton, global.backButtonPressed))
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
+		GUI.Label(new Rect(325, 57, 150, 38), Language.localizedText("title"), global.gtScoreStyle);
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}
-		GUI.Label(new Rect((float) 50, (float) 150, (float) 700, (float) 250), Language.localizedText("text"), style);
+		GUI.Label(new Rect(50, 150, 700, 250), Language.localizedText("text"), style);
 	}
 
 	public virtual void Back()
@@ -53,17 +51,12 @@ public class MenuHelp : MonoBehaviour
 
 	private bool Button(Rect rect, string text, GUIStyle style)
 	{
-		int result;
 		if (GUI.Button(rect, text, style))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	/// <summary>
@@ -71,17 +64,12 @@ public class MenuHelp : MonoBehaviour
 	/// </summary>
 	private bool MultitouchButtonUp(Rect rect, Texture texture, Texture texturePressed)
 	{
-		int result;
 		if (MyUtils.MultitouchButtonUp(rect, texture, texturePressed))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	public virtual void Main()

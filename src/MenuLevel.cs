@@ -59,10 +59,9 @@ public class MenuLevel : MonoBehaviour
 		}
 		if (Input.touchCount == 1)
 		{
-			float delta;
 			// Measured against the previous touch start; it only counts once a Began phase has set
 			// touchStartPosition.
-			delta = Input.touches[0].position.x - touchStartPosition.x;
+			float delta = Input.touches[0].position.x - touchStartPosition.x;
 			if (Input.touches[0].phase == TouchPhase.Began)
 			{
 				touchStartPosition = Input.touches[0].position;
@@ -136,11 +135,9 @@ public class MenuLevel : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MenuLevel menu;
-		menu = this;
 		MyUtils.Resize();
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), background);
-		if (menu.MultitouchButtonUp(new Rect((float) 362, (float) 372, (float) 76, (float) 68), global.backButton, global.backButtonPressed))
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}
@@ -162,61 +159,59 @@ public class MenuLevel : MonoBehaviour
 			}
 			// Stage 0 and stage stages+1 are drawn too at the edges; no level layout matches them,
 			// so only their title appears.
-			GUI.Label(new Rect((float) (325 + offset), (float) 57, (float) 150, (float) 38), Language.localizedGlobalText("stageName" + stage), global.gtScoreStyle);
-			int shownStage;
-			shownStage = stage;
-			if (shownStage == 1)
+			GUI.Label(new Rect(325 + offset, 57, 150, 38), Language.localizedGlobalText("stageName" + stage), global.gtScoreStyle);
+			if (stage == 1)
 			{
-				menu.LevelButton(new Rect((float) 215, (float) 190, (float) 90, (float) 80), 1);
-				menu.LevelButton(new Rect((float) 285, (float) 230, (float) 90, (float) 80), 2);
-				menu.LevelButton(new Rect((float) 355, (float) 190, (float) 90, (float) 80), 3);
-				menu.LevelButton(new Rect((float) 425, (float) 230, (float) 90, (float) 80), 4);
-				menu.LevelButton(new Rect((float) 495, (float) 190, (float) 90, (float) 80), 5);
+				LevelButton(new Rect(215, 190, 90, 80), 1);
+				LevelButton(new Rect(285, 230, 90, 80), 2);
+				LevelButton(new Rect(355, 190, 90, 80), 3);
+				LevelButton(new Rect(425, 230, 90, 80), 4);
+				LevelButton(new Rect(495, 190, 90, 80), 5);
 			}
 			else
 			{
-				if (shownStage == 2)
+				if (stage == 2)
 				{
-					menu.LevelButton(new Rect((float) 215, (float) 150, (float) 90, (float) 80), 1);
-					menu.LevelButton(new Rect((float) 285, (float) 190, (float) 90, (float) 80), 2);
-					menu.LevelButton(new Rect((float) 355, (float) 150, (float) 90, (float) 80), 3);
-					menu.LevelButton(new Rect((float) 425, (float) 190, (float) 90, (float) 80), 4);
-					menu.LevelButton(new Rect((float) 495, (float) 150, (float) 90, (float) 80), 5);
-					menu.LevelButton(new Rect((float) 215, (float) 230, (float) 90, (float) 80), 6);
-					menu.LevelButton(new Rect((float) 285, (float) 270, (float) 90, (float) 80), 7);
-					menu.LevelButton(new Rect((float) 355, (float) 230, (float) 90, (float) 80), 8);
-					menu.LevelButton(new Rect((float) 425, (float) 270, (float) 90, (float) 80), 9);
-					menu.LevelButton(new Rect((float) 495, (float) 230, (float) 90, (float) 80), 10);
+					LevelButton(new Rect(215, 150, 90, 80), 1);
+					LevelButton(new Rect(285, 190, 90, 80), 2);
+					LevelButton(new Rect(355, 150, 90, 80), 3);
+					LevelButton(new Rect(425, 190, 90, 80), 4);
+					LevelButton(new Rect(495, 150, 90, 80), 5);
+					LevelButton(new Rect(215, 230, 90, 80), 6);
+					LevelButton(new Rect(285, 270, 90, 80), 7);
+					LevelButton(new Rect(355, 230, 90, 80), 8);
+					LevelButton(new Rect(425, 270, 90, 80), 9);
+					LevelButton(new Rect(495, 230, 90, 80), 10);
 				}
 				else
 				{
-					if (shownStage == 3)
+					if (stage == 3)
 					{
-						menu.LevelButton(new Rect((float) 215, (float) 150, (float) 90, (float) 80), 1);
-						menu.LevelButton(new Rect((float) 285, (float) 190, (float) 90, (float) 80), 2);
-						menu.LevelButton(new Rect((float) 355, (float) 150, (float) 90, (float) 80), 3);
-						menu.LevelButton(new Rect((float) 425, (float) 190, (float) 90, (float) 80), 4);
-						menu.LevelButton(new Rect((float) 495, (float) 150, (float) 90, (float) 80), 5);
-						menu.LevelButton(new Rect((float) 215, (float) 230, (float) 90, (float) 80), 6);
-						menu.LevelButton(new Rect((float) 285, (float) 270, (float) 90, (float) 80), 7);
-						menu.LevelButton(new Rect((float) 355, (float) 230, (float) 90, (float) 80), 8);
-						menu.LevelButton(new Rect((float) 425, (float) 270, (float) 90, (float) 80), 9);
-						menu.LevelButton(new Rect((float) 495, (float) 230, (float) 90, (float) 80), 10);
+						LevelButton(new Rect(215, 150, 90, 80), 1);
+						LevelButton(new Rect(285, 190, 90, 80), 2);
+						LevelButton(new Rect(355, 150, 90, 80), 3);
+						LevelButton(new Rect(425, 190, 90, 80), 4);
+						LevelButton(new Rect(495, 150, 90, 80), 5);
+						LevelButton(new Rect(215, 230, 90, 80), 6);
+						LevelButton(new Rect(285, 270, 90, 80), 7);
+						LevelButton(new Rect(355, 230, 90, 80), 8);
+						LevelButton(new Rect(425, 270, 90, 80), 9);
+						LevelButton(new Rect(495, 230, 90, 80), 10);
 					}
 					else
 					{
-						if (shownStage == 4)
+						if (stage == 4)
 						{
-							menu.LevelButton(new Rect((float) 215, (float) 150, (float) 90, (float) 80), 1);
-							menu.LevelButton(new Rect((float) 285, (float) 190, (float) 90, (float) 80), 2);
-							menu.LevelButton(new Rect((float) 355, (float) 150, (float) 90, (float) 80), 3);
-							menu.LevelButton(new Rect((float) 425, (float) 190, (float) 90, (float) 80), 4);
-							menu.LevelButton(new Rect((float) 495, (float) 150, (float) 90, (float) 80), 5);
-							menu.LevelButton(new Rect((float) 215, (float) 230, (float) 90, (float) 80), 6);
-							menu.LevelButton(new Rect((float) 285, (float) 270, (float) 90, (float) 80), 7);
-							menu.LevelButton(new Rect((float) 355, (float) 230, (float) 90, (float) 80), 8);
-							menu.LevelButton(new Rect((float) 425, (float) 270, (float) 90, (float) 80), 9);
-							menu.LevelButton(new Rect((float) 495, (float) 230, (float) 90, (float) 80), 10);
+							LevelButton(new Rect(215, 150, 90, 80), 1);
+							LevelButton(new Rect(285, 190, 90, 80), 2);
+							LevelButton(new Rect(355, 150, 90, 80), 3);
+							LevelButton(new Rect(425, 190, 90, 80), 4);
+							LevelButton(new Rect(495, 150, 90, 80), 5);
+							LevelButton(new Rect(215, 230, 90, 80), 6);
+							LevelButton(new Rect(285, 270, 90, 80), 7);
+							LevelButton(new Rect(355, 230, 90, 80), 8);
+							LevelButton(new Rect(425, 270, 90, 80), 9);
+							LevelButton(new Rect(495, 230, 90, 80), 10);
 						}
 					}
 				}
@@ -232,13 +227,13 @@ public class MenuLevel : MonoBehaviour
 		}
 		// Drawn after the stages so the border hides the neighbouring stages as they slide past
 		// the edges.
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), bgBorder);
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), bgBorder);
 		// Arrow buttons only on non-handheld, non-web-player platforms, where there is no swipe.
 		if (MyUtils.OnPc())
 		{
 			if (Levels.currentStage > 1)
 			{
-				if (menu.MultitouchButtonUp(new Rect((float) 60, (float) 210, (float) 80, (float) 80), global.leftArrowMenu, global.leftArrowMenuPressed))
+				if (MultitouchButtonUp(new Rect(60, 210, 80, 80), global.leftArrowMenu, global.leftArrowMenuPressed))
 				{
 					slideLeft = true;
 					slideStart = Time.time;
@@ -246,7 +241,7 @@ public class MenuLevel : MonoBehaviour
 			}
 			if (Levels.currentStage < Levels.stages)
 			{
-				if (menu.MultitouchButtonUp(new Rect((float) 660, (float) 210, (float) 80, (float) 80), global.rightArrowMenu, global.rightArrowMenuPressed))
+				if (MultitouchButtonUp(new Rect(660, 210, 80, 80), global.rightArrowMenu, global.rightArrowMenuPressed))
 				{
 					slideRight = true;
 					slideStart = Time.time;
@@ -262,33 +257,23 @@ public class MenuLevel : MonoBehaviour
 
 	private bool Button(Rect rect, string text, GUIStyle style)
 	{
-		int result;
 		if (GUI.Button(rect, text, style))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	private bool MultitouchButtonUp(Rect rect, Texture texture, Texture texturePressed)
 	{
-		int result;
 		// A release that ends a drag of swipeMin or more counts as a swipe, not a press.
 		if (MyUtils.MultitouchButtonUp(rect, texture, texturePressed) && !(Mathf.Abs(offset) >= swipeMin))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	/// <summary>
@@ -297,16 +282,13 @@ public class MenuLevel : MonoBehaviour
 	/// </summary>
 	private void LevelButton(Rect rect, int n)
 	{
-		MenuLevel menu;
-		menu = this;
-		string levelName;
-		levelName = stage + "x" + n;
+		string levelName = stage + "x" + n;
 		rect.x = rect.x + offset;
 		// Draws only the hexagon; the click is handled by the button drawn over it.
 		MyUtils.MultitouchButtonUp(rect, hexagon, hexagonPressed);
 		if (PlayerPrefs.GetString(levelName, string.Empty) == "Unlocked" || stage == 1 && n == 1)
 		{
-			if (menu.Button(rect, "" + n, style) && !(Mathf.Abs(offset) >= swipeMin))
+			if (Button(rect, "" + n, style) && !(Mathf.Abs(offset) >= swipeMin))
 			{
 				Levels.currentLevel = n;
 				Levels.currentLevelName = levelName;

@@ -38,16 +38,14 @@ public class MenuOnline : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MenuOnline menu;
-		menu = this;
 		MyUtils.Resize();
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), background);
-		if (menu.MultitouchButtonUp(new Rect((float) 362, (float) 372, (float) 76, (float) 68), global.backButton, global.backButtonPressed))
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}
-		GUI.Label(new Rect((float) 325, (float) 57, (float) 150, (float) 38), Language.localizedGlobalText("customlevels"), global.gtScoreStyle);
-		if (menu.MultitouchButtonUp(new Rect((float) 290, (float) 140, (float) 220, (float) 220), onlineButton, onlineButtonPressed))
+		GUI.Label(new Rect(325, 57, 150, 38), Language.localizedGlobalText("customlevels"), global.gtScoreStyle);
+		if (MultitouchButtonUp(new Rect(290, 140, 220, 220), onlineButton, onlineButtonPressed))
 		{
 			// Each visit starts the online list from a fresh query: sorted by high rating, no
 			// search or filter, up to 100 entries, starting at the first.
@@ -58,18 +56,18 @@ public class MenuOnline : MonoBehaviour
 			OnlineLevelMenu.currentLevel = 0;
 			Application.LoadLevel("onlineLevelMenu");
 		}
-		if (menu.MultitouchButtonUp(new Rect((float) 100, (float) 160, (float) 180, (float) 180), editorButton, editorButtonPressed))
+		if (MultitouchButtonUp(new Rect(100, 160, 180, 180), editorButton, editorButtonPressed))
 		{
 			Application.LoadLevel("levelEditor");
 		}
-		if (menu.MultitouchButtonUp(new Rect((float) 520, (float) 160, (float) 180, (float) 180), matchButton, matchButtonPressed))
+		if (MultitouchButtonUp(new Rect(520, 160, 180, 180), matchButton, matchButtonPressed))
 		{
 			// Opens the Play Games inbox of turn-based matches; the chosen match, or failure,
 			// comes back through MyGPG.OnMatchStarted.
 			PlayGamesPlatform.Instance.TurnBased.AcceptFromInbox(new Action<bool, TurnBasedMatch>(MyGPG.OnMatchStarted));
 		}
 		// Drawn last so the border sits above the buttons.
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), bgBorder);
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), bgBorder);
 	}
 
 	public virtual void Back()
@@ -79,32 +77,22 @@ public class MenuOnline : MonoBehaviour
 
 	private bool Button(Rect rect, string text, GUIStyle style)
 	{
-		int result;
 		if (GUI.Button(rect, text, style))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	private bool MultitouchButtonUp(Rect rect, Texture texture, Texture texturePressed)
 	{
-		int result;
 		if (MyUtils.MultitouchButtonUp(rect, texture, texturePressed))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	public virtual void Main()

@@ -28,18 +28,15 @@ public class MenuOptions : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		MenuOptions menu;
-		menu = this;
 		MyUtils.Resize();
-		GUI.DrawTexture(new Rect((float) -100, (float) 0, MyUtils.w + 200, MyUtils.h), background);
-		GUI.Label(new Rect((float) 325, (float) 57, (float) 150, (float) 38), Language.localizedText("title"), global.gtScoreStyle);
-		if (menu.MultitouchButtonUp(new Rect((float) 362, (float) 372, (float) 76, (float) 68), global.backButton, global.backButtonPressed))
+		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
+		GUI.Label(new Rect(325, 57, 150, 38), Language.localizedText("title"), global.gtScoreStyle);
+		if (MultitouchButtonUp(new Rect(362, 372, 76, 68), global.backButton, global.backButtonPressed))
 		{
 			Back();
 		}
-		GUI.Label(new Rect((float) 175, (float) 150, (float) 150, (float) 38), Language.localizedGlobalText("audio"), global.whiteScoreStyleLeft);
-		string audioText;
-		audioText = string.Empty;
+		GUI.Label(new Rect(175, 150, 150, 38), Language.localizedGlobalText("audio"), global.whiteScoreStyleLeft);
+		string audioText = string.Empty;
 		if (global.audioOn)
 		{
 			audioText = "ON";
@@ -48,16 +45,16 @@ public class MenuOptions : MonoBehaviour
 		{
 			audioText = "OFF";
 		}
-		if (menu.Button(new Rect((float) 475, (float) 150, (float) 150, (float) 38), audioText, global.whiteScoreStyleRight))
+		if (Button(new Rect(475, 150, 150, 38), audioText, global.whiteScoreStyleRight))
 		{
 			global.audioOn = !global.audioOn;
 			// Volume is applied first so the change is heard right away, then saved.
 			global.ApplyVolume();
 			global.SaveOptions();
 		}
-		GUI.Label(new Rect((float) 175, (float) 225, (float) 150, (float) 38), Language.localizedText("lang"), global.whiteScoreStyleLeft);
+		GUI.Label(new Rect(175, 225, 150, 38), Language.localizedText("lang"), global.whiteScoreStyleLeft);
 		int i;
-		if (menu.Button(new Rect((float) 475, (float) 225, (float) 150, (float) 38), Language.languageName(), global.whiteScoreStyleRight))
+		if (Button(new Rect(475, 225, 150, 38), Language.languageName(), global.whiteScoreStyleRight))
 		{
 			// Moves to the next entry in langs, wrapping to the first after the last. If the
 			// current language is not in the list, nothing changes.
@@ -78,8 +75,7 @@ public class MenuOptions : MonoBehaviour
 				}
 			}
 		}
-		string loginText;
-		loginText = string.Empty;
+		string loginText = string.Empty;
 		// The label follows the current sign-in state, so it is read fresh on every frame.
 		if (Social.localUser.authenticated)
 		{
@@ -89,7 +85,7 @@ public class MenuOptions : MonoBehaviour
 		{
 			loginText = "LOGIN";
 		}
-		if (menu.Button(new Rect((float) 325, (float) 300, (float) 150, (float) 38), loginText, global.whiteScoreStyle))
+		if (Button(new Rect(325, 300, 150, 38), loginText, global.whiteScoreStyle))
 		{
 			if (Social.localUser.authenticated)
 			{
@@ -109,32 +105,22 @@ public class MenuOptions : MonoBehaviour
 
 	private bool Button(Rect rect, string text, GUIStyle style)
 	{
-		int result;
 		if (GUI.Button(rect, text, style))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	private bool MultitouchButtonUp(Rect rect, Texture texture, Texture texturePressed)
 	{
-		int result;
 		if (MyUtils.MultitouchButtonUp(rect, texture, texturePressed))
 		{
 			SoundMan.Play(global.menuClick);
-			result = 1;
+			return true;
 		}
-		else
-		{
-			result = 0;
-		}
-		return result != 0;
+		return false;
 	}
 
 	public virtual void Main()

@@ -95,11 +95,9 @@ public class OnlineLevelMenu : MonoBehaviour
 
 	public virtual void OnGUI()
 	{
-		OnlineLevelMenu self = this;
-
 		MyUtils.Resize();
 		GUI.DrawTexture(new Rect(-100, 0, MyUtils.w + 200, MyUtils.h), background);
-		if (self.MultitouchButtonUp(new Rect(212, 372, 76, 68), global.backButton, global.backButtonPressed))
+		if (MultitouchButtonUp(new Rect(212, 372, 76, 68), global.backButton, global.backButtonPressed))
 			Back();
 		if (levels.length > 0)
 		{
@@ -108,23 +106,23 @@ public class OnlineLevelMenu : MonoBehaviour
 			GUI.Label(new Rect(400, 115, 200, 25), "by " + level.author, descStyle);
 
 			GUI.DrawTexture(new Rect(118, 148, 204, 204), global.whiteMat.mainTexture, ScaleMode.ScaleAndCrop);
-			if (self.MultitouchButtonUp(new Rect(120, 150, 200, 200), level.image, level.image))
+			if (MultitouchButtonUp(new Rect(120, 150, 200, 200), level.image, level.image))
 				PlayLevel(level);
 
 			GUI.DrawTexture(new Rect(360, 145, 25, 25), global.likeButtonLiked);
 			GUI.Label(new Rect(390, 145, 170, 25), level.rating.ToString(), descStyle);
 			GUI.Label(new Rect(360, 170, 200, 25), Language.localizedGlobalText("besttime") + " " + MyUtils.TimeToString(level.bestTime), descStyle);
 			GUI.Label(new Rect(360, 195, 200, 125), level.description, descStyle);
-			if (self.MultitouchButtonUp(new Rect(355, 366, 90, 80), global.continueButton, global.continueButtonPressed))
+			if (MultitouchButtonUp(new Rect(355, 366, 90, 80), global.continueButton, global.continueButtonPressed))
 				PlayLevel(level);
 
-			if (currentLevel > 0 && self.MultitouchButtonUp(new Rect(620, 150, 76, 68), global.upButton, global.upButtonPressed))
+			if (currentLevel > 0 && MultitouchButtonUp(new Rect(620, 150, 76, 68), global.upButton, global.upButtonPressed))
 				currentLevel--;
-			if (currentLevel < levels.length - 1 && self.MultitouchButtonUp(new Rect(620, 240, 76, 68), global.downButton, global.downButtonPressed))
+			if (currentLevel < levels.length - 1 && MultitouchButtonUp(new Rect(620, 240, 76, 68), global.downButton, global.downButtonPressed))
 				currentLevel++;
 
 			searchText = GUI.TextField(new Rect(470, 390, 150, 25), searchText);
-			if (self.MultitouchButtonUp(new Rect(630, 372, 76, 68), global.searchButton, global.searchButtonPressed))
+			if (MultitouchButtonUp(new Rect(630, 372, 76, 68), global.searchButton, global.searchButtonPressed))
 			{
 				search = searchText;
 				currentLevel = 0;
