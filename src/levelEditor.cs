@@ -162,13 +162,13 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 		// name and sets loadOld; entering from elsewhere starts with an empty level name.
 		Levels.fromTheWeb = false;
 		if (Levels.oldCurrentLevelName != string.Empty || Levels.currentLevelName == "TestTrial") {
-			UnityEngine.Debug.Log((object)"PASSO");
+			UnityEngine.Debug.Log("PASSO");
 			Levels.currentLevelName = Levels.oldCurrentLevelName;
 			Levels.oldCurrentLevelName = string.Empty;
 			LevelLoad.loadOld = true;
 			Levels.inEditor = true;
 		} else if (!Levels.inEditor) {
-			UnityEngine.Debug.Log((object)"PASSO2");
+			UnityEngine.Debug.Log("PASSO2");
 			Levels.currentLevelName = string.Empty;
 			Levels.inEditor = true;
 		}
@@ -179,16 +179,12 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 		Levels.isUserLevel = true;
 		Levels.backScene = "levelEditor";
 		// The editor camera starts centred on the Player's x and y.
-		player = (((UnityEngine.Component)Player.player).gameObject as UnityEngine.GameObject);
-		((EditorElement)((UnityEngine.Component)player.GetComponent(typeof(EditorElement))) as EditorElement).InitNoInc("Player", 0);
-		float num = player.transform.position.x;
-		UnityEngine.Vector3 val = ((UnityEngine.Component)this).transform.position;
-		float num2 = val.x = num;
-		UnityEngine.Vector3 val2 = ((UnityEngine.Component)this).transform.position = val;
-		float num3 = player.transform.position.y;
-		UnityEngine.Vector3 val3 = ((UnityEngine.Component)this).transform.position;
-		float num4 = val3.y = num3;
-		UnityEngine.Vector3 val4 = ((UnityEngine.Component)this).transform.position = val3;
+		player = Player.player.gameObject;
+		((EditorElement)player.GetComponent(typeof(EditorElement))).InitNoInc("Player", 0);
+		UnityEngine.Vector3 position = transform.position;
+		position.x = player.transform.position.x;
+		position.y = player.transform.position.y;
+		transform.position = position;
 	}
 
 	public virtual void Update()
@@ -229,19 +225,14 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				selectedObject = -1;
 			}
 			if (UnityEngine.Input.touchCount >= 2) {
-				UnityEngine.Vector2 zero = default(UnityEngine.Vector2);
-				UnityEngine.Vector2 zero2 = default(UnityEngine.Vector2);
-				float num = default(float);
-				zero = UnityEngine.Input.GetTouch(0).position;
-				zero2 = UnityEngine.Input.GetTouch(1).position;
-				num = UnityEngine.Vector2.Distance(zero, zero2);
+				float distance = UnityEngine.Vector2.Distance(UnityEngine.Input.GetTouch(0).position, UnityEngine.Input.GetTouch(1).position);
 				// A negative lastDistance marks the first frame of a pinch; zoom only applies from
 				// the second frame, when a previous distance exists. Spreading the fingers lowers
 				// orthographicSize (zooms in), clamped to 3..50.
 				if (lastDistance >= 0f) {
-					((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().orthographicSize = UnityEngine.Mathf.Clamp(((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().orthographicSize - (num - lastDistance) * pinchSensitivity, 3f, 50f);
+					GetComponent<UnityEngine.Camera>().orthographicSize = UnityEngine.Mathf.Clamp(GetComponent<UnityEngine.Camera>().orthographicSize - (distance - lastDistance) * pinchSensitivity, 3f, 50f);
 				}
-				lastDistance = num;
+				lastDistance = distance;
 				multitouch = true;
 			} else {
 				lastDistance = -1f;
@@ -260,39 +251,39 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			if (UnityEngine.Input.GetMouseButtonDown(0) && mousePosition.x < UnityEngine.Screen.width - (270 + itemsOffset) / MyUtils.w * UnityEngine.Screen.width && mousePosition.y < UnityEngine.Screen.height - (78 + fileOffset) / MyUtils.h * UnityEngine.Screen.height && (mousePosition.y > 72 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 281 / MyUtils.w * UnityEngine.Screen.width) && (mousePosition.y < UnityEngine.Screen.height - 78 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 141 / MyUtils.w * UnityEngine.Screen.width) && UnityEngine.Input.touchCount <= 1) {
 				// Clicking into the level collapses whichever panel is fully open.
 				if (fileOffset == 0) {
-					fileCurrentSpeed = 0f - fileOpenSpeed;
+					fileCurrentSpeed = -fileOpenSpeed;
 				}
 				if (itemsOffset == 0) {
-					itemsCurrentSpeed = 0f - itemsOpenSpeed;
+					itemsCurrentSpeed = -itemsOpenSpeed;
 				}
 				// While choosing a room target, the click sets the target point instead of placing
 				// or picking, and marks the choice as started so the release ends it.
 				if (roomTargetChoosing) {
 					roomTargetChoosingStart = true;
-					((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).roomTarget = ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
+					((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).roomTarget = GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
 				} else if (!string.IsNullOrEmpty(objectToInstantiate)) {
-					UnityEngine.Vector3 val = ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f));
-					UnityEngine.GameObject gameObject = XmlLevelHandler.InstantiateElement(val.x, val.y, string.Empty, objectToInstantiate);
+					UnityEngine.Vector3 worldPoint = GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f));
+					UnityEngine.GameObject element = XmlLevelHandler.InstantiateElement(worldPoint.x, worldPoint.y, string.Empty, objectToInstantiate);
 					// Active objects other than rooms, laser receivers and doors get a SnapToRoom
 					// at creation so they lock onto a room now and again after every drag.
-					if (((bool)((ActiveObject)(gameObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object) && !(bool)((Room)(gameObject.GetComponent(typeof(Room)) as Room) as UnityEngine.Object)) || (bool)((LaserReceiver)(gameObject.GetComponent(typeof(LaserReceiver)) as LaserReceiver) as UnityEngine.Object) || (bool)((Door)(gameObject.GetComponent(typeof(Door)) as Door) as UnityEngine.Object)) {
-						gameObject.AddComponent(typeof(SnapToRoom));
-						((SnapToRoom)(gameObject.GetComponent(typeof(SnapToRoom)) as SnapToRoom)).Snap();
+					if (((bool)element.GetComponent(typeof(ActiveObject)) && !(bool)element.GetComponent(typeof(Room))) || (bool)element.GetComponent(typeof(LaserReceiver)) || (bool)element.GetComponent(typeof(Door))) {
+						element.AddComponent(typeof(SnapToRoom));
+						((SnapToRoom)element.GetComponent(typeof(SnapToRoom))).Snap();
 					}
 					// A new Hexagon is moved onto and parented to the nearest Room; this assumes
 					// at least one Room exists.
 					if (objectToInstantiate == "Hexagon") {
-						UnityEngine.Transform parent = MyUtils.GetNearestTaggedObjectOld("Room", gameObject.transform, null);
-						gameObject.transform.position = parent.position;
-						gameObject.transform.parent = parent;
+						UnityEngine.Transform parent = MyUtils.GetNearestTaggedObjectOld("Room", element.transform, null);
+						element.transform.position = parent.position;
+						element.transform.parent = parent;
 					}
 					// The Player already carries an EditorElement set up in Start without an id
 					// increment, so it is not given a second one. Other objects are named by their
 					// id.
 					if (objectToInstantiate != "Player") {
-						gameObject.AddComponent(typeof(EditorElement));
-						((EditorElement)(gameObject.GetComponent(typeof(EditorElement)) as EditorElement)).Init(objectToInstantiate);
-						((UnityEngine.Object)gameObject).name = ((EditorElement)(gameObject.GetComponent(typeof(EditorElement)) as EditorElement)).id.ToString();
+						element.AddComponent(typeof(EditorElement));
+						((EditorElement)element.GetComponent(typeof(EditorElement))).Init(objectToInstantiate);
+						element.name = ((EditorElement)element.GetComponent(typeof(EditorElement))).id.ToString();
 					}
 					// Placement is one-shot: the palette choice is cleared after one object.
 					objectToInstantiate = null;
@@ -300,141 +291,124 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 						selectionMode = true;
 					}
 				}
-				UnityEngine.Ray val2 = ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenPointToRay(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
-				UnityEngine.RaycastHit val3 = default(UnityEngine.RaycastHit);
-				UnityEngine.Transform transform = null;
+				UnityEngine.Ray ray = GetComponent<UnityEngine.Camera>().ScreenPointToRay(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
+				UnityEngine.RaycastHit hit;
 				// The physics raycast is tried first; if it misses, the nearest EditorElement
 				// within 5 world units of the click is used instead.
-				transform = ((!UnityEngine.Physics.Raycast(val2, out val3)) ? ObjectNearClick((UnityEngine.Vector2)UnityEngine.Input.mousePosition, 5f) : val3.transform);
+				UnityEngine.Transform clicked = ((!UnityEngine.Physics.Raycast(ray, out hit)) ? ObjectNearClick((UnityEngine.Vector2)UnityEngine.Input.mousePosition, 5f) : hit.transform);
 				// On touch devices objects can only be picked in selection mode; in pan mode a
 				// touch drags the view.
-				if ((bool)(transform as UnityEngine.Object) && (MyUtils.OnPc() || selectionMode)) {
+				if ((bool)clicked && (MyUtils.OnPc() || selectionMode)) {
 					if (teleporterTargetChoosing) {
-						UnityEngine.Transform transform2 = transform;
+						UnityEngine.Transform target = clicked;
 						// Climb from the hit child to the ancestor holding the EditorElement,
 						// since the collider may sit on a child.
-						while (!(bool)(((EditorElement)(transform2.GetComponent(typeof(EditorElement)) as EditorElement)) as UnityEngine.Object) && (bool)((transform2.parent as UnityEngine.Object))) {
-							transform2 = transform2.parent;
+						while (!(bool)target.GetComponent(typeof(EditorElement)) && (bool)target.parent) {
+							target = target.parent;
 						}
 						// Only another Teleporter can be a target; the old partner's highlight is
 						// reset to white before the new one is marked red, and the link is set on
 						// both teleporters in both ActiveObject and EditorElement so the pair
 						// stays symmetric.
-						if (((EditorElement)((UnityEngine.Component)transform2.GetComponent(typeof(EditorElement))) as EditorElement).type == "Teleporter" && transform2 != lastPickedObject.transform) {
-							if ((bool)((((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget as UnityEngine.Object)) && ((EditorElement)((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.GetComponent(typeof(EditorElement))) as EditorElement).type == "Teleporter") {
-								((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material = Global.global.whiteMat;
+						if (((EditorElement)target.GetComponent(typeof(EditorElement))).type == "Teleporter" && target != lastPickedObject.transform) {
+							if ((bool)((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget && ((EditorElement)((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.GetComponent(typeof(EditorElement))).type == "Teleporter") {
+								((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material = Global.global.whiteMat;
 							}
-							((UnityEngine.Component)transform2.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material = hlredMat;
-							((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget = transform2;
-							((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).teleporterTarget = ((EditorElement)((UnityEngine.Component)transform2.GetComponent(typeof(EditorElement))) as EditorElement).id;
-							((ActiveObject)((UnityEngine.Component)transform2.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget = lastPickedObject.transform;
-							((EditorElement)((UnityEngine.Component)transform2.GetComponent(typeof(EditorElement))) as EditorElement).teleporterTarget = ((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).id;
+							target.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material = hlredMat;
+							((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget = target;
+							((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).teleporterTarget = ((EditorElement)target.GetComponent(typeof(EditorElement))).id;
+							((ActiveObject)target.GetComponent(typeof(ActiveObject))).teleporterTarget = lastPickedObject.transform;
+							((EditorElement)target.GetComponent(typeof(EditorElement))).teleporterTarget = ((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).id;
 						}
 						// Target choosing lasts one click whether or not the click hit a valid
 						// target.
 						teleporterTargetChoosing = false;
 					} else if (receiverTargetChoosing) {
-						UnityEngine.Transform transform3 = transform;
-						while (!(bool)(((EditorElement)(transform3.GetComponent(typeof(EditorElement)) as EditorElement)) as UnityEngine.Object) && (bool)((transform3.parent as UnityEngine.Object))) {
-							transform3 = transform3.parent;
+						UnityEngine.Transform target = clicked;
+						while (!(bool)target.GetComponent(typeof(EditorElement)) && (bool)target.parent) {
+							target = target.parent;
 						}
-						if ((bool)((((ActiveObject)(lastPickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject)) as UnityEngine.Object) && transform3 != lastPickedObject.transform)) {
+						if ((bool)lastPickedObject.GetComponent(typeof(ActiveObject)) && target != lastPickedObject.transform) {
 							// The receiver state is read from the single object named
 							// "Receiver_point". The old target's materials are restored from
 							// OldMaterial before the new target is highlighted.
-							if ((bool)(((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target as UnityEngine.Object) && (bool)((ActiveObject)(lastPickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object)) {
-								UnityEngine.Component[] componentsInChildren = ((UnityEngine.Component)((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target).GetComponentsInChildren(typeof(UnityEngine.Renderer));
-								int num2 = 0;
-								UnityEngine.Component[] array = componentsInChildren;
-								int length = array.Length;
-								for (; num2 < length; num2++) {
-									if ((bool)((((UnityEngine.Renderer)array[num2].GetComponent<UnityEngine.Renderer>()) as UnityEngine.Object)) && (bool)((((OldMaterial)(array[num2].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)) as UnityEngine.Object))) {
-										array[num2].GetComponent<UnityEngine.Renderer>().material = ((OldMaterial)(array[num2].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat;
+							if ((bool)((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target && (bool)lastPickedObject.GetComponent(typeof(ActiveObject))) {
+								foreach (UnityEngine.Component part in ((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
+									if ((bool)part.GetComponent<UnityEngine.Renderer>() && (bool)part.gameObject.GetComponent(typeof(OldMaterial))) {
+										part.GetComponent<UnityEngine.Renderer>().material = ((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat;
 									}
 								}
 							}
-							if ((bool)(((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target as UnityEngine.Object) && (bool)((ActiveObject)(lastPickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object)) {
-								UnityEngine.Component[] componentsInChildren2 = transform3.GetComponentsInChildren(typeof(UnityEngine.Renderer));
-								int num3 = 0;
-								UnityEngine.Component[] array2 = componentsInChildren2;
-								int length2 = array2.Length;
-								for (; num3 < length2; num3++) {
-									if ((bool)((((UnityEngine.Renderer)array2[num3].GetComponent<UnityEngine.Renderer>()) as UnityEngine.Object)) && (bool)((((OldMaterial)(array2[num3].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)) as UnityEngine.Object))) {
-										t = array2[num3].GetComponent<UnityEngine.Renderer>().material.mainTexture;
+							if ((bool)((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target && (bool)lastPickedObject.GetComponent(typeof(ActiveObject))) {
+								foreach (UnityEngine.Component part in target.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
+									if ((bool)part.GetComponent<UnityEngine.Renderer>() && (bool)part.gameObject.GetComponent(typeof(OldMaterial))) {
+										t = part.GetComponent<UnityEngine.Renderer>().material.mainTexture;
 										// The texture is saved first and reapplied after the
 										// highlight material is set, so the piece keeps its look
 										// under the red tint.
-										array2[num3].gameObject.AddComponent(typeof(OldMaterial));
-										((OldMaterial)(array2[num3].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat = array2[num3].GetComponent<UnityEngine.Renderer>().material;
-										array2[num3].GetComponent<UnityEngine.Renderer>().material = hlredMat;
-										array2[num3].GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
+										part.gameObject.AddComponent(typeof(OldMaterial));
+										((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat = part.GetComponent<UnityEngine.Renderer>().material;
+										part.GetComponent<UnityEngine.Renderer>().material = hlredMat;
+										part.GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
 									}
 								}
 							}
-							((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target = (transform3.GetComponent(typeof(ActiveObject)) as ActiveObject);
-							((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).receiverTarget = ((EditorElement)((UnityEngine.Component)transform3.GetComponent(typeof(EditorElement))) as EditorElement).id;
+							((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target = (ActiveObject)target.GetComponent(typeof(ActiveObject));
+							((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).receiverTarget = ((EditorElement)target.GetComponent(typeof(EditorElement))).id;
 						}
 						receiverTargetChoosing = false;
 					} else {
 						// Plain pick: resolve to the EditorElement owner, turn it off so it does
 						// not act while dragged, and make the Player kinematic so physics does not
 						// fight the drag.
-						pickedObject = ((UnityEngine.Component)transform).gameObject;
-						while (!(bool)(((EditorElement)(pickedObject.GetComponent(typeof(EditorElement)) as EditorElement)) as UnityEngine.Object) && (bool)((pickedObject.transform.parent as UnityEngine.Object))) {
-							pickedObject = ((UnityEngine.Component)pickedObject.transform.parent).gameObject;
+						pickedObject = clicked.gameObject;
+						while (!(bool)pickedObject.GetComponent(typeof(EditorElement)) && (bool)pickedObject.transform.parent) {
+							pickedObject = pickedObject.transform.parent.gameObject;
 						}
-						if ((bool)(((ActiveObject)(pickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject)) as UnityEngine.Object)) {
-							((ActiveObject)(pickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject)).TurnOff();
+						if ((bool)pickedObject.GetComponent(typeof(ActiveObject))) {
+							((ActiveObject)pickedObject.GetComponent(typeof(ActiveObject))).TurnOff();
 						}
-						if ((bool)(((Player)(pickedObject.GetComponent(typeof(Player)) as Player)) as UnityEngine.Object)) {
-							((UnityEngine.Rigidbody)(pickedObject.GetComponent(typeof(UnityEngine.Rigidbody)) as UnityEngine.Rigidbody)).isKinematic = true;
+						if ((bool)pickedObject.GetComponent(typeof(Player))) {
+							((UnityEngine.Rigidbody)pickedObject.GetComponent(typeof(UnityEngine.Rigidbody))).isKinematic = true;
 						}
 						// Deselect must run before lastPickedObject is replaced, since it restores
 						// materials on the old selection.
 						Deselect();
 						lastPickedObject = pickedObject;
-						UnityEngine.Component[] componentsInChildren3 = lastPickedObject.GetComponentsInChildren(typeof(UnityEngine.Renderer));
-						int num4 = 0;
-						UnityEngine.Component[] array3 = componentsInChildren3;
-						int length3 = array3.Length;
-						for (; num4 < length3; num4++) {
+						foreach (UnityEngine.Component part in lastPickedObject.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
 							// Children named "glow" keep their material. Text uses a flat blue
 							// material; other renderers get hlMat with their own texture kept.
-							if ((bool)((((UnityEngine.Renderer)array3[num4].GetComponent<UnityEngine.Renderer>()) as UnityEngine.Object)) && ((UnityEngine.Object)array3[num4]).name != "glow") {
-								if ((bool)((((EditorElement)(array3[num4].GetComponent(typeof(EditorElement)) as EditorElement)) as UnityEngine.Object)) && ((EditorElement)(array3[num4].GetComponent(typeof(EditorElement)) as EditorElement)).type == "Text") {
-									array3[num4].gameObject.AddComponent(typeof(OldMaterial));
-									((OldMaterial)(array3[num4].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat = array3[num4].GetComponent<UnityEngine.Renderer>().material;
-									array3[num4].GetComponent<UnityEngine.Renderer>().material = Global.global.blueMat;
+							if ((bool)part.GetComponent<UnityEngine.Renderer>() && part.name != "glow") {
+								if ((bool)part.GetComponent(typeof(EditorElement)) && ((EditorElement)part.GetComponent(typeof(EditorElement))).type == "Text") {
+									part.gameObject.AddComponent(typeof(OldMaterial));
+									((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat = part.GetComponent<UnityEngine.Renderer>().material;
+									part.GetComponent<UnityEngine.Renderer>().material = Global.global.blueMat;
 								} else {
-									t = array3[num4].GetComponent<UnityEngine.Renderer>().material.mainTexture;
-									array3[num4].gameObject.AddComponent(typeof(OldMaterial));
-									((OldMaterial)(array3[num4].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat = array3[num4].GetComponent<UnityEngine.Renderer>().material;
-									array3[num4].GetComponent<UnityEngine.Renderer>().material = hlMat;
-									array3[num4].GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
+									t = part.GetComponent<UnityEngine.Renderer>().material.mainTexture;
+									part.gameObject.AddComponent(typeof(OldMaterial));
+									((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat = part.GetComponent<UnityEngine.Renderer>().material;
+									part.GetComponent<UnityEngine.Renderer>().material = hlMat;
+									part.GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
 								}
 							}
 						}
 						// A selected Teleporter also shows its linked partner in red.
-						if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "Teleporter" && (bool)((((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget as UnityEngine.Object)) && ((EditorElement)((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.GetComponent(typeof(EditorElement))) as EditorElement).type == "Teleporter") {
-							t = ((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material.mainTexture;
-							((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).gameObject.AddComponent(typeof(OldMaterial));
-							((OldMaterial)((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial).mat = ((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material;
-							((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material = hlredMat;
-							((UnityEngine.Component)((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).teleporterTarget.Find("Teleporter")).GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
+						if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).type == "Teleporter" && (bool)((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget && ((EditorElement)((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.GetComponent(typeof(EditorElement))).type == "Teleporter") {
+							t = ((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material.mainTexture;
+							((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").gameObject.AddComponent(typeof(OldMaterial));
+							((OldMaterial)((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").gameObject.GetComponent(typeof(OldMaterial))).mat = ((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material;
+							((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material = hlredMat;
+							((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).teleporterTarget.Find("Teleporter").GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
 						}
 						// A selected LaserReceiver also shows its current target in red.
-						if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "LaserReceiver" && (bool)(((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target as UnityEngine.Object) && (bool)((ActiveObject)(lastPickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object)) {
-							UnityEngine.Component[] componentsInChildren4 = ((UnityEngine.Component)((LaserReceiver)(UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver)) as LaserReceiver)).target).GetComponentsInChildren(typeof(UnityEngine.Renderer));
-							int num5 = 0;
-							UnityEngine.Component[] array4 = componentsInChildren4;
-							int length4 = array4.Length;
-							for (; num5 < length4; num5++) {
-								if ((bool)((((UnityEngine.Renderer)array4[num5].GetComponent<UnityEngine.Renderer>()) as UnityEngine.Object)) && (bool)((((OldMaterial)(array4[num5].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)) as UnityEngine.Object))) {
-									t = array4[num5].GetComponent<UnityEngine.Renderer>().material.mainTexture;
-									array4[num5].gameObject.AddComponent(typeof(OldMaterial));
-									((OldMaterial)(array4[num5].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat = array4[num5].GetComponent<UnityEngine.Renderer>().material;
-									array4[num5].GetComponent<UnityEngine.Renderer>().material = hlredMat;
-									array4[num5].GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
+						if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).type == "LaserReceiver" && (bool)((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target && (bool)lastPickedObject.GetComponent(typeof(ActiveObject))) {
+							foreach (UnityEngine.Component part in ((LaserReceiver)UnityEngine.GameObject.Find("Receiver_point").GetComponent(typeof(LaserReceiver))).target.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
+								if ((bool)part.GetComponent<UnityEngine.Renderer>() && (bool)part.gameObject.GetComponent(typeof(OldMaterial))) {
+									t = part.GetComponent<UnityEngine.Renderer>().material.mainTexture;
+									part.gameObject.AddComponent(typeof(OldMaterial));
+									((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat = part.GetComponent<UnityEngine.Renderer>().material;
+									part.GetComponent<UnityEngine.Renderer>().material = hlredMat;
+									part.GetComponent<UnityEngine.Renderer>().material.mainTexture = t;
 								}
 							}
 						}
@@ -446,20 +420,20 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			if (UnityEngine.Input.GetMouseButton(0) && !multitouch) {
 				if (roomTargetChoosing) {
 					roomTargetChoosingStart = true;
-					((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).roomTarget = ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
+					((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).roomTarget = GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 0f));
 				}
-				if ((bool)((pickedObject as UnityEngine.Object)) && UnityEngine.Input.touchCount <= 1) {
+				if ((bool)pickedObject && UnityEngine.Input.touchCount <= 1) {
 					// The piece moves by the world-space difference between this frame's and the
 					// last frame's pointer, so it keeps its offset from the finger instead of
 					// jumping to it.
-					pickedObject.transform.position = pickedObject.transform.position + (((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f)) - ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(lastMousePos.x, lastMousePos.y, 1f)));
+					pickedObject.transform.position = pickedObject.transform.position + (GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f)) - GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(lastMousePos.x, lastMousePos.y, 1f)));
 					lastMousePos = (UnityEngine.Vector2)UnityEngine.Input.mousePosition;
 				} else if (!MyUtils.OnPc() && !selectionMode && UnityEngine.Input.touchCount == 1 && mousePosition.x < UnityEngine.Screen.width - (270 + itemsOffset) / MyUtils.w * UnityEngine.Screen.width && mousePosition.y < UnityEngine.Screen.height - (78 + fileOffset) / MyUtils.h * UnityEngine.Screen.height && (mousePosition.y > 72 / MyUtils.h * UnityEngine.Screen.height || mousePosition.x > 281 / MyUtils.w * UnityEngine.Screen.width)) {
 					if ((UnityEngine.Input.touches[0].phase == UnityEngine.TouchPhase.Began)) {
 						lastMousePos = (UnityEngine.Vector2)UnityEngine.Input.mousePosition;
 					}
 					if ((UnityEngine.Input.touches[0].phase == UnityEngine.TouchPhase.Moved)) {
-						((UnityEngine.Component)this).transform.position = ((UnityEngine.Component)this).transform.position - (((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f)) - ((UnityEngine.Component)this).GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(lastMousePos.x, lastMousePos.y, 1f)));
+						transform.position = transform.position - (GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(UnityEngine.Input.mousePosition.x, UnityEngine.Input.mousePosition.y, 1f)) - GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(new UnityEngine.Vector3(lastMousePos.x, lastMousePos.y, 1f)));
 						lastMousePos = (UnityEngine.Vector2)UnityEngine.Input.mousePosition;
 					}
 				}
@@ -471,95 +445,87 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 					roomTargetChoosing = false;
 					roomTargetChoosingStart = false;
 				}
-				if ((bool)((pickedObject as UnityEngine.Object))) {
-					if ((bool)(((SnapToRoom)(pickedObject.GetComponent(typeof(SnapToRoom)) as SnapToRoom)) as UnityEngine.Object)) {
-						((SnapToRoom)(pickedObject.GetComponent(typeof(SnapToRoom)) as SnapToRoom)).Snap();
+				if ((bool)pickedObject) {
+					if ((bool)pickedObject.GetComponent(typeof(SnapToRoom))) {
+						((SnapToRoom)pickedObject.GetComponent(typeof(SnapToRoom))).Snap();
 					}
-					if ((bool)(((ActiveObject)(pickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject)) as UnityEngine.Object)) {
-						((ActiveObject)(pickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject)).TurnOn();
+					if ((bool)pickedObject.GetComponent(typeof(ActiveObject))) {
+						((ActiveObject)pickedObject.GetComponent(typeof(ActiveObject))).TurnOn();
 					}
 					// A dropped Hexagon re-parents to the room of the nearest Block; this assumes
 					// a Block exists.
-					if (((EditorElement)((UnityEngine.Component)pickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "Hexagon") {
+					if (((EditorElement)pickedObject.GetComponent(typeof(EditorElement))).type == "Hexagon") {
 						UnityEngine.Transform parent3 = MyUtils.GetNearestTaggedObject("Block", pickedObject.transform, null);
 						pickedObject.transform.position = parent3.parent.position;
 						pickedObject.transform.parent = parent3.parent;
 					}
 					// Dropping restores physics on the Player, after snapping and turning the
 					// piece back on.
-					if ((bool)(((Player)(pickedObject.GetComponent(typeof(Player)) as Player)) as UnityEngine.Object)) {
-						((UnityEngine.Rigidbody)(pickedObject.GetComponent(typeof(UnityEngine.Rigidbody)) as UnityEngine.Rigidbody)).isKinematic = false;
+					if ((bool)pickedObject.GetComponent(typeof(Player))) {
+						((UnityEngine.Rigidbody)pickedObject.GetComponent(typeof(UnityEngine.Rigidbody))).isKinematic = false;
 					}
 					pickedObject = null;
 				}
 			}
 			// The Player cannot be deleted.
-			if (UnityEngine.Input.GetKeyDown("delete") && (bool)(lastPickedObject as UnityEngine.Object) && !((((UnityEngine.Component)lastPickedObject.transform).tag == "Player"))) {
-				UnityEngine.Object.Destroy((UnityEngine.Object)lastPickedObject);
+			if (UnityEngine.Input.GetKeyDown("delete") && (bool)lastPickedObject && !((lastPickedObject.transform.tag == "Player"))) {
+				UnityEngine.Object.Destroy(lastPickedObject);
 			}
 			// Edge-scroll margin in pixels: wide on touch (100) so a dragged piece near the edge
 			// scrolls, 3 on PC for the screen border.
-			float num6 = 100f;
+			float edgeMargin = 100f;
 			if (MyUtils.OnPc()) {
-				num6 = 3f;
+				edgeMargin = 3f;
 			}
-			if ((UnityEngine.Input.mousePosition.x < num6 || UnityEngine.Input.GetKey(UnityEngine.KeyCode.LeftArrow))) {
+			if ((UnityEngine.Input.mousePosition.x < edgeMargin || UnityEngine.Input.GetKey(UnityEngine.KeyCode.LeftArrow))) {
 				// On touch the camera edge-scrolls only while dragging a piece or choosing a room
 				// target; a dragged piece moves with the camera so it stays under the finger.
 				// Example: speed 0.2 times 40 gives 8 world units per second.
-				if (MyUtils.OnPc() || (bool)((pickedObject as UnityEngine.Object)) || roomTargetChoosingStart) {
-					float num7 = ((UnityEngine.Component)this).transform.position.x - speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val4 = ((UnityEngine.Component)this).transform.position;
-					val4.x = num7;
-					((UnityEngine.Component)this).transform.position = val4;
+				if (MyUtils.OnPc() || (bool)pickedObject || roomTargetChoosingStart) {
+					UnityEngine.Vector3 position = transform.position;
+					position.x -= speed * UnityEngine.Time.deltaTime * 40f;
+					transform.position = position;
 				}
-				if ((bool)((pickedObject as UnityEngine.Object))) {
-					float num9 = pickedObject.transform.position.x - speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val6 = pickedObject.transform.position;
-					val6.x = num9;
-					pickedObject.transform.position = val6;
+				if ((bool)pickedObject) {
+					UnityEngine.Vector3 position = pickedObject.transform.position;
+					position.x -= speed * UnityEngine.Time.deltaTime * 40f;
+					pickedObject.transform.position = position;
 				}
 			}
-			if ((UnityEngine.Input.mousePosition.x > UnityEngine.Screen.width - num6 || UnityEngine.Input.GetKey(UnityEngine.KeyCode.RightArrow))) {
-				if (MyUtils.OnPc() || (bool)((pickedObject as UnityEngine.Object)) || roomTargetChoosingStart) {
-					float num11 = ((UnityEngine.Component)this).transform.position.x + speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val8 = ((UnityEngine.Component)this).transform.position;
-					val8.x = num11;
-					((UnityEngine.Component)this).transform.position = val8;
+			if ((UnityEngine.Input.mousePosition.x > UnityEngine.Screen.width - edgeMargin || UnityEngine.Input.GetKey(UnityEngine.KeyCode.RightArrow))) {
+				if (MyUtils.OnPc() || (bool)pickedObject || roomTargetChoosingStart) {
+					UnityEngine.Vector3 position = transform.position;
+					position.x += speed * UnityEngine.Time.deltaTime * 40f;
+					transform.position = position;
 				}
-				if ((bool)((pickedObject as UnityEngine.Object))) {
-					float num13 = pickedObject.transform.position.x + speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val10 = pickedObject.transform.position;
-					val10.x = num13;
-					pickedObject.transform.position = val10;
+				if ((bool)pickedObject) {
+					UnityEngine.Vector3 position = pickedObject.transform.position;
+					position.x += speed * UnityEngine.Time.deltaTime * 40f;
+					pickedObject.transform.position = position;
 				}
 			}
-			if ((UnityEngine.Input.mousePosition.y < num6 || UnityEngine.Input.GetKey(UnityEngine.KeyCode.DownArrow))) {
-				if (MyUtils.OnPc() || (bool)((pickedObject as UnityEngine.Object)) || roomTargetChoosingStart) {
-					float num15 = ((UnityEngine.Component)this).transform.position.y - speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val12 = ((UnityEngine.Component)this).transform.position;
-					val12.y = num15;
-					((UnityEngine.Component)this).transform.position = val12;
+			if ((UnityEngine.Input.mousePosition.y < edgeMargin || UnityEngine.Input.GetKey(UnityEngine.KeyCode.DownArrow))) {
+				if (MyUtils.OnPc() || (bool)pickedObject || roomTargetChoosingStart) {
+					UnityEngine.Vector3 position = transform.position;
+					position.y -= speed * UnityEngine.Time.deltaTime * 40f;
+					transform.position = position;
 				}
-				if ((bool)((pickedObject as UnityEngine.Object))) {
-					float num17 = pickedObject.transform.position.y - speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val14 = pickedObject.transform.position;
-					val14.y = num17;
-					pickedObject.transform.position = val14;
+				if ((bool)pickedObject) {
+					UnityEngine.Vector3 position = pickedObject.transform.position;
+					position.y -= speed * UnityEngine.Time.deltaTime * 40f;
+					pickedObject.transform.position = position;
 				}
 			}
-			if ((UnityEngine.Input.mousePosition.y > UnityEngine.Screen.height - num6 || UnityEngine.Input.GetKey(UnityEngine.KeyCode.UpArrow))) {
-				if (MyUtils.OnPc() || (bool)((pickedObject as UnityEngine.Object)) || roomTargetChoosingStart) {
-					float num19 = ((UnityEngine.Component)this).transform.position.y + speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val16 = ((UnityEngine.Component)this).transform.position;
-					val16.y = num19;
-					((UnityEngine.Component)this).transform.position = val16;
+			if ((UnityEngine.Input.mousePosition.y > UnityEngine.Screen.height - edgeMargin || UnityEngine.Input.GetKey(UnityEngine.KeyCode.UpArrow))) {
+				if (MyUtils.OnPc() || (bool)pickedObject || roomTargetChoosingStart) {
+					UnityEngine.Vector3 position = transform.position;
+					position.y += speed * UnityEngine.Time.deltaTime * 40f;
+					transform.position = position;
 				}
-				if ((bool)((pickedObject as UnityEngine.Object))) {
-					float num21 = pickedObject.transform.position.y + speed * UnityEngine.Time.deltaTime * 40f;
-					UnityEngine.Vector3 val18 = pickedObject.transform.position;
-					val18.y = num21;
-					pickedObject.transform.position = val18;
+				if ((bool)pickedObject) {
+					UnityEngine.Vector3 position = pickedObject.transform.position;
+					position.y += speed * UnityEngine.Time.deltaTime * 40f;
+					pickedObject.transform.position = position;
 				}
 			}
 			// Each wheel notch changes the zoom by 1 in the range 3..30, narrower than the pinch
@@ -627,8 +593,8 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				requireText = false;
 			}
 			if (Button(new UnityEngine.Rect(MyUtils.w / 2 + 83f - 49f, 303f, 98f, 90f), yes, yesPressed)) {
-				((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).textRef = text;
-				((UnityEngine.TextMesh)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(UnityEngine.TextMesh))) as UnityEngine.TextMesh).text = text;
+				((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).textRef = text;
+				((UnityEngine.TextMesh)lastPickedObject.GetComponent(typeof(UnityEngine.TextMesh))).text = text;
 				requireText = false;
 			}
 		} else if (uploadScreen) {
@@ -643,11 +609,11 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				// comes later as a dialog.
 				StartCoroutine_Auto(UploadLevel(uploadname, desc));
 				uploadScreen = false;
-				fileCurrentSpeed = 0f - fileOpenSpeed;
+				fileCurrentSpeed = -fileOpenSpeed;
 			}
 			if (Button(new UnityEngine.Rect(MyUtils.w / 2 - 83f - 38f, 372f, 76f, 68f), no, noPressed)) {
 				uploadScreen = false;
-				fileCurrentSpeed = 0f - fileOpenSpeed;
+				fileCurrentSpeed = -fileOpenSpeed;
 			}
 		} else {
 			if (!MyUtils.OnPc()) {
@@ -671,14 +637,14 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				if (itemsOffset < 0) {
 					itemsCurrentSpeed = itemsOpenSpeed;
 				} else {
-					itemsCurrentSpeed = 0f - itemsOpenSpeed;
+					itemsCurrentSpeed = -itemsOpenSpeed;
 				}
 			}
 			if (itemsOffset > -270) {
 				// The palette is laid out in columns of five, counted from the right for 20 slots.
 				// Example: i = 7 gives (19-7)/5 = 2 by integer division, so the x is 170 from the
 				// right edge and the y is 2*85+50 = 220.
-				for (int i = 0; i < (Global.global.prefabTypeName as System.Array).Length; i++) {
+				for (int i = 0; i < Global.global.prefabTypeName.Length; i++) {
 					if (MyButton(new UnityEngine.Rect(MyUtils.w + MyUtils.b - 85 * UnityEngine.Mathf.CeilToInt((19 - i) / 5) - itemsOffset, i % 5 * 85 + 50, 80f, 80f), Global.global.prefabTypeIcons[i], Global.global.prefabTypeName[i], UnityEngine.Vector2.left)) {
 						objectToInstantiate = Global.global.prefabTypeName[i];
 						selectedObject = i;
@@ -693,7 +659,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 				if (fileOffset != 0) {
 					fileCurrentSpeed = fileOpenSpeed;
 				} else {
-					fileCurrentSpeed = 0f - fileOpenSpeed;
+					fileCurrentSpeed = -fileOpenSpeed;
 				}
 			}
 			if (!(fileOffset <= -78)) {
@@ -715,7 +681,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 							askLevelName = true;
 						} else {
 							Save();
-							fileCurrentSpeed = 0f - fileOpenSpeed;
+							fileCurrentSpeed = -fileOpenSpeed;
 						}
 					} else {
 						StartCoroutine_Auto(Dialog.ShowDialog("EditorNoDoor"));
@@ -757,108 +723,108 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			if (MyUtils.OnPc()) {
 				UnityEngine.Camera.main.orthographicSize = UnityEngine.GUI.VerticalSlider(new UnityEngine.Rect(0f, 50f, 20f, 400f), UnityEngine.Camera.main.orthographicSize, 3f, 30f);
 			}
-			// The property bar counts buttons in num2 to place the default-active and delete
+			// The property bar counts buttons in buttonCount to place the default-active and delete
 			// buttons in the free slots.
-			if ((bool)(lastPickedObject as UnityEngine.Object) && !(((UnityEngine.Component)lastPickedObject.transform).tag == "Player")) {
-				float num = 0f;
-				int num2 = 0;
+			if ((bool)lastPickedObject && !(lastPickedObject.transform.tag == "Player")) {
+				float buttonX = 0f;
+				int buttonCount = 0;
 				UnityEngine.GUI.DrawTexture(new UnityEngine.Rect((0f - MyUtils.b), 428f, 281f, 72f), propertyBG);
-				if ((bool)((ActiveObject)(lastPickedObject.GetComponent(typeof(ActiveObject)) as ActiveObject) as UnityEngine.Object)) {
-					if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "LaserReceiver") {
-						if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).receiverInverse) {
+				if ((bool)lastPickedObject.GetComponent(typeof(ActiveObject))) {
+					if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).type == "LaserReceiver") {
+						if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).receiverInverse) {
 							if (MyButton(new UnityEngine.Rect(110.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), defaultActiveOffTargetButton, "defaultActive", UnityEngine.Vector2.up)) {
-								((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).receiverInverse = false;
+								((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).receiverInverse = false;
 							}
 						} else if (MyButton(new UnityEngine.Rect(110.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), defaultActiveOnTargetButton, "defaultActive", UnityEngine.Vector2.up)) {
-							((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).receiverInverse = true;
+							((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).receiverInverse = true;
 						}
-						num2++;
+						buttonCount++;
 						if (MyButton(new UnityEngine.Rect(215.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), targetButton, "target", UnityEngine.Vector2.up)) {
 							receiverTargetChoosing = true;
 						}
-						num2++;
+						buttonCount++;
 					} else {
-						if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "Teleporter") {
+						if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).type == "Teleporter") {
 							if (MyButton(new UnityEngine.Rect(215.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), targetButton, "target", UnityEngine.Vector2.up)) {
 								teleporterTargetChoosing = true;
 							}
-							num2++;
+							buttonCount++;
 						}
-						if ((bool)((Room)(lastPickedObject.GetComponent(typeof(Room)) as Room) as UnityEngine.Object)) {
+						if ((bool)lastPickedObject.GetComponent(typeof(Room))) {
 							if (MyButton(new UnityEngine.Rect(145.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), targetButton, "target", UnityEngine.Vector2.up)) {
 								roomTargetChoosing = true;
 							}
-							num2++;
-							if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).roomSpeed != 0f) {
+							buttonCount++;
+							if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).roomSpeed != 0f) {
 								if (MyButton(new UnityEngine.Rect(215.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), moveOnButton, "movement", UnityEngine.Vector2.up)) {
-									((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).roomSpeed = 0f;
+									((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).roomSpeed = 0f;
 								}
 							} else if (MyButton(new UnityEngine.Rect(215.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), moveOffButton, "movement", UnityEngine.Vector2.up)) {
-								((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).roomSpeed = 0.1f;
+								((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).roomSpeed = 0.1f;
 							}
-							num2++;
+							buttonCount++;
 						}
 						// Default-active takes the first free slot: 0 prior buttons puts it at
 						// 215.5, 1 at 110.5, 2 at 75.5.
-						num = ((num2 == 0) ? (215.5f - MyUtils.b) : ((num2 == 1) ? (110.5f - MyUtils.b) : ((num2 == 2) ? (75.5f - MyUtils.b) : 0f)));
-						if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).defaultActive) {
-							if (MyButton(new UnityEngine.Rect(num, MyUtils.h - 60, 60f, 60f), defaultActiveOnButton, "defaultActive", UnityEngine.Vector2.up)) {
-								((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).defaultActive = false;
-								((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).TurnOff();
+						buttonX = ((buttonCount == 0) ? (215.5f - MyUtils.b) : ((buttonCount == 1) ? (110.5f - MyUtils.b) : ((buttonCount == 2) ? (75.5f - MyUtils.b) : 0f)));
+						if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).defaultActive) {
+							if (MyButton(new UnityEngine.Rect(buttonX, MyUtils.h - 60, 60f, 60f), defaultActiveOnButton, "defaultActive", UnityEngine.Vector2.up)) {
+								((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).defaultActive = false;
+								((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).TurnOff();
 							}
-						} else if (MyButton(new UnityEngine.Rect(num, MyUtils.h - 60, 60f, 60f), defaultActiveOffButton, "defaultActive", UnityEngine.Vector2.up)) {
-							((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).defaultActive = true;
-							((ActiveObject)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(ActiveObject))) as ActiveObject).TurnOn();
+						} else if (MyButton(new UnityEngine.Rect(buttonX, MyUtils.h - 60, 60f, 60f), defaultActiveOffButton, "defaultActive", UnityEngine.Vector2.up)) {
+							((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).defaultActive = true;
+							((ActiveObject)lastPickedObject.GetComponent(typeof(ActiveObject))).TurnOn();
 						}
-						num2++;
+						buttonCount++;
 					}
-				} else if ((bool)((Bridge)(lastPickedObject.GetComponent(typeof(Bridge)) as Bridge) as UnityEngine.Object)) {
+				} else if ((bool)lastPickedObject.GetComponent(typeof(Bridge))) {
 					// Bridges have their own delete button at x = 1; their four buttons plus
-					// delete make num2 5, which skips the shared delete below.
-					num = 1f;
+					// delete make buttonCount 5, which skips the shared delete below.
+					buttonX = 1f;
 					if (MyButton(new UnityEngine.Rect(57 - MyUtils.b, MyUtils.h - 58.5f, 55f, 55f), minusButton, "subtract", UnityEngine.Vector2.up)) {
-						((Bridge)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(Bridge))) as Bridge).RemoveBlock();
-						((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).length = ((Bridge)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(Bridge))) as Bridge).blockList.length;
+						((Bridge)lastPickedObject.GetComponent(typeof(Bridge))).RemoveBlock();
+						((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).length = ((Bridge)lastPickedObject.GetComponent(typeof(Bridge))).blockList.length;
 					}
-					num2++;
+					buttonCount++;
 					if (MyButton(new UnityEngine.Rect(113 - MyUtils.b, MyUtils.h - 58.5f, 55f, 55f), plusButton, "add", UnityEngine.Vector2.up)) {
-						((Bridge)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(Bridge))) as Bridge).AddBlock();
-						((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).length = ((Bridge)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(Bridge))) as Bridge).blockList.length;
+						((Bridge)lastPickedObject.GetComponent(typeof(Bridge))).AddBlock();
+						((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).length = ((Bridge)lastPickedObject.GetComponent(typeof(Bridge))).blockList.length;
 					}
-					num2++;
+					buttonCount++;
 					if (MyButton(new UnityEngine.Rect(169 - MyUtils.b, MyUtils.h - 58.5f, 55f, 55f), angleMinusButton, "rotateNeg", UnityEngine.Vector2.up)) {
 						lastPickedObject.transform.RotateAround(lastPickedObject.transform.position, UnityEngine.Vector3.forward, -30);
 					}
-					num2++;
+					buttonCount++;
 					if (MyButton(new UnityEngine.Rect(225 - MyUtils.b, MyUtils.h - 58.5f, 55f, 55f), anglePlusButton, "rotatePos", UnityEngine.Vector2.up)) {
 						lastPickedObject.transform.RotateAround(lastPickedObject.transform.position, UnityEngine.Vector3.forward, 30);
 					}
-					num2++;
-					if (MyButton(new UnityEngine.Rect(num - MyUtils.b, MyUtils.h - 58f, 55f, 55f), deleteButton, "delete", UnityEngine.Vector2.up)) {
-						UnityEngine.Object.Destroy((UnityEngine.Object)lastPickedObject);
+					buttonCount++;
+					if (MyButton(new UnityEngine.Rect(buttonX - MyUtils.b, MyUtils.h - 58f, 55f, 55f), deleteButton, "delete", UnityEngine.Vector2.up)) {
+						UnityEngine.Object.Destroy(lastPickedObject);
 					}
-					num2++;
-				} else if (((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).type == "Text") {
+					buttonCount++;
+				} else if (((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).type == "Text") {
 					if (MyButton(new UnityEngine.Rect(75.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), textButton, "text", UnityEngine.Vector2.up)) {
 						requireText = true;
-						text = ((EditorElement)((UnityEngine.Component)lastPickedObject.GetComponent(typeof(EditorElement))) as EditorElement).textRef;
+						text = ((EditorElement)lastPickedObject.GetComponent(typeof(EditorElement))).textRef;
 					}
-					num2++;
+					buttonCount++;
 					if (MyButton(new UnityEngine.Rect(145.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), angleMinusButton, "rotateNeg", UnityEngine.Vector2.up)) {
 						lastPickedObject.transform.RotateAround(lastPickedObject.transform.position, UnityEngine.Vector3.forward, -30);
 					}
-					num2++;
+					buttonCount++;
 					if (MyButton(new UnityEngine.Rect(215.5f - MyUtils.b, MyUtils.h - 60, 60f, 60f), anglePlusButton, "rotatePos", UnityEngine.Vector2.up)) {
 						lastPickedObject.transform.RotateAround(lastPickedObject.transform.position, UnityEngine.Vector3.forward, 30);
 					}
-					num2++;
+					buttonCount++;
 				}
 				// The shared delete goes in the centre when no other buttons were drawn, else at
 				// the left.
-				if (num2 <= 3) {
-					num = ((num2 == 0) ? (110.5f - MyUtils.b) : (5.5f - MyUtils.b));
-					if (MyButton(new UnityEngine.Rect(num, MyUtils.h - 60, 60f, 60f), deleteButton, "delete", UnityEngine.Vector2.up)) {
-						UnityEngine.Object.Destroy((UnityEngine.Object)lastPickedObject);
+				if (buttonCount <= 3) {
+					buttonX = ((buttonCount == 0) ? (110.5f - MyUtils.b) : (5.5f - MyUtils.b));
+					if (MyButton(new UnityEngine.Rect(buttonX, MyUtils.h - 60, 60f, 60f), deleteButton, "delete", UnityEngine.Vector2.up)) {
+						UnityEngine.Object.Destroy(lastPickedObject);
 					}
 				}
 			}
@@ -883,29 +849,21 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 	/// <summary>
 	/// Returns the EditorElement nearest to the screen point in world space, or null if none lies
 	/// within maxDistance. Distances are compared squared and only the best is square-rooted; with
-	/// no elements num stays infinite and the result is null.
+	/// no elements minDistance stays infinite and the result is null.
 	/// </summary>
 	public virtual UnityEngine.Transform ObjectNearClick(UnityEngine.Vector2 point, float maxDistance)
 	{
-		float num = float.PositiveInfinity;
+		float minDistance = float.PositiveInfinity;
 		UnityEngine.Transform result = null;
-		EditorElement[] array = ((EditorElement[])UnityEngine.Object.FindObjectsOfType(typeof(EditorElement)));
-		UnityEngine.Vector3 position = default(UnityEngine.Vector3);
-		float num2 = default(float);
-		int num3 = 0;
-		EditorElement[] array2 = array;
-		int length = array2.Length;
-		while (num3 < length) {
-			position = array2[num3].transform.position;
+		foreach (EditorElement element in (EditorElement[])UnityEngine.Object.FindObjectsOfType(typeof(EditorElement))) {
 			// The depth passed is minus the camera z, so the point lands on the z = 0 plane.
-			num2 = (position - UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(point.x, point.y, 0f - ((UnityEngine.Component)UnityEngine.Camera.main).transform.position.z))).sqrMagnitude;
-			if (!(num2 >= num)) {
-				result = array2[num3].transform;
-				num = num2;
+			float distance = (element.transform.position - UnityEngine.Camera.main.ScreenToWorldPoint(new UnityEngine.Vector3(point.x, point.y, 0f - UnityEngine.Camera.main.transform.position.z))).sqrMagnitude;
+			if (!(distance >= minDistance)) {
+				result = element.transform;
+				minDistance = distance;
 			}
-			num3++;
 		}
-		return ((!(UnityEngine.Mathf.Sqrt(num) <= maxDistance)) ? null : result);
+		return ((!(UnityEngine.Mathf.Sqrt(minDistance) <= maxDistance)) ? null : result);
 	}
 
 	public virtual void Exit()
@@ -918,14 +876,11 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 	/// </summary>
 	private bool Button(UnityEngine.Rect rect, UnityEngine.Texture texture, UnityEngine.Texture texturePressed)
 	{
-		int result;
 		if (MyUtils.MultitouchButtonUp(rect, texture, texturePressed)) {
 			SoundMan.Play(Global.global.menuClick);
-			result = 1;
-		} else {
-			result = 0;
+			return true;
 		}
-		return result != 0;
+		return false;
 	}
 
 	/// <summary>
@@ -937,14 +892,11 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 		if (MyUtils.MultitouchButton(rect, null, null)) {
 			UnityEngine.GUI.Label(new UnityEngine.Rect(rect.x + rect.width / 2 + sOffset.x * 120 - 50, rect.y + rect.height / 2 - sOffset.y * 60 - 10, 120f, 40f), Language.localizedText(suggestion), suggestionStyle);
 		}
-		int result;
 		if (UnityEngine.GUI.Button(rect, texture)) {
 			SoundMan.Play(Global.global.menuClick);
-			result = 1;
-		} else {
-			result = 0;
+			return true;
 		}
-		return result != 0;
+		return false;
 	}
 
 	/// <summary>
@@ -953,16 +905,12 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 	/// </summary>
 	private void Deselect()
 	{
-		if (!(bool)(lastPickedObject as UnityEngine.Object)) {
+		if (!(bool)lastPickedObject) {
 			return;
 		}
-		UnityEngine.Component[] componentsInChildren = lastPickedObject.GetComponentsInChildren(typeof(UnityEngine.Renderer));
-		UnityEngine.Component[] array = componentsInChildren;
-		int length = array.Length;
-		int num = 0;
-		for (; num < length; num++) {
-			if ((bool)((((UnityEngine.Renderer)array[num].GetComponent<UnityEngine.Renderer>()) as UnityEngine.Object)) && (bool)((((OldMaterial)(array[num].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)) as UnityEngine.Object))) {
-				array[num].GetComponent<UnityEngine.Renderer>().material = ((OldMaterial)(array[num].gameObject.GetComponent(typeof(OldMaterial)) as OldMaterial)).mat;
+		foreach (UnityEngine.Component part in lastPickedObject.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
+			if ((bool)part.GetComponent<UnityEngine.Renderer>() && (bool)part.gameObject.GetComponent(typeof(OldMaterial))) {
+				part.GetComponent<UnityEngine.Renderer>().material = ((OldMaterial)part.gameObject.GetComponent(typeof(OldMaterial))).mat;
 			}
 		}
 		lastPickedObject = null;
@@ -975,7 +923,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 	/// </summary>
 	public virtual System.Collections.IEnumerator UploadLevel(string ulname, string desc)
 	{
-		((MyGPG)Global.global.GetComponent(typeof(MyGPG)) as MyGPG).Login();
+		((MyGPG)Global.global.GetComponent(typeof(MyGPG))).Login();
 		if (MyGPG.ok) {
 			int imgsize = 512;
 			UnityEngine.RenderTexture scrshootTexture = new UnityEngine.RenderTexture(imgsize, imgsize, 24);
@@ -1015,7 +963,7 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			form.AddBinaryData("image", bytes, "image.png", "image/png");
 			UnityEngine.WWW w = new UnityEngine.WWW(Global.serverUrl + "loadLevel.php", form);
 			yield return w;
-			UnityEngine.Debug.Log((object)w.text);
+			UnityEngine.Debug.Log(w.text);
 			MyGPG.asa = w.text;
 			string mylids = string.Empty;
 			int mylid = 0;
@@ -1024,19 +972,19 @@ public class levelEditor :  UnityEngine.MonoBehaviour
 			separatorpos = w.text.IndexOf(";");
 			if (separatorpos < 0) {
 				yield return StartCoroutine_Auto(Dialog.ShowDialog("NoUpload"));
-				UnityEngine.Debug.Log((object)"Continue");
+				UnityEngine.Debug.Log("Continue");
 				yield break;
 			}
 			mylids = w.text.Substring(0, separatorpos);
 			mylfilename = w.text.Substring(separatorpos + 1);
 			if (!int.TryParse(mylids, out mylid)) {
 				yield return StartCoroutine_Auto(Dialog.ShowDialog("NoUpload"));
-				UnityEngine.Debug.Log((object)"Continue");
+				UnityEngine.Debug.Log("Continue");
 				yield break;
 			}
 			if (!(w.text.Substring(w.text.Length - 4) == ".xml")) {
 				yield return StartCoroutine_Auto(Dialog.ShowDialog("NoUpload"));
-				UnityEngine.Debug.Log((object)"Continue");
+				UnityEngine.Debug.Log("Continue");
 				yield break;
 			}
 			yield return StartCoroutine_Auto(Dialog.ShowDialog("TryToUpload"));
