@@ -9,12 +9,12 @@ public class EndingCredits : MonoBehaviour
 	public float nScritte = 4;
 	public float permanenza = 3;
 
-	Global GLOBAL;
+	Global global;
 
 
 	public virtual void Start ()
 	{
-		GLOBAL = (Global) GameObject.FindGameObjectsWithTag("Global")[0].GetComponent(typeof(Global));
+		global = (Global) GameObject.FindGameObjectsWithTag("Global")[0].GetComponent(typeof(Global));
 		// Setting this to zero turns off the noise that Global.OnAudioFilterRead mixes into the
 		// audio.
 		Global.global.endnessFactor = 0;
@@ -24,7 +24,7 @@ public class EndingCredits : MonoBehaviour
 	public virtual void  Update ()
 	{
 		if (Input.GetKeyDown("escape")) {
-			SoundMan.Play(GLOBAL.menuClick);
+			SoundMan.Play(global.menuClick);
 			Back ();
 		}
 		// The credits end after nScritte * permanenza seconds, which is 4 * 3 = 12 s with the
@@ -87,7 +87,7 @@ public class EndingCredits : MonoBehaviour
 	bool Button (Rect rect, string text, GUIStyle style)
 	{
 		if (GUI.Button (rect, text, style)) {
-			SoundMan.Play(GLOBAL.menuClick);
+			SoundMan.Play(global.menuClick);
 			return true;
 		}
 
@@ -97,7 +97,7 @@ public class EndingCredits : MonoBehaviour
 	bool MultitouchButtonUp (Rect rect, Texture texture, Texture texturePressed)
 	{
 		if (MyUtils.MultitouchButtonUp (rect, texture, texturePressed)) {
-			SoundMan.Play(GLOBAL.menuClick);
+			SoundMan.Play(global.menuClick);
 			return true;
 		}
 

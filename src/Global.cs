@@ -188,7 +188,7 @@ public class Global : MonoBehaviour
 
     bool MultitouchButtonUp ( Rect rect, Texture texture, Texture texturePressed )
     {
-        return MyUtils.MultitouchButtonUp( rect, texture, texturePressed ) ? true : false;
+        return MyUtils.MultitouchButtonUp( rect, texture, texturePressed );
     }
 
     public virtual void OnGUI ()

@@ -23,16 +23,11 @@ public class LevelList : MonoBehaviour
 		global = (Global)GameObject.FindGameObjectsWithTag("Global")[0].GetComponent(typeof(Global));
 		DirectoryInfo dir = new DirectoryInfo(Application.persistentDataPath + "/Levels/");
 		FileInfo[] info = dir.GetFiles("*.xml");
-		FileInfo f;
-		FileInfo[] tempArray1 = info;
-		int tempVar1 = 0;
-		while (tempVar1 < tempArray1.Length)
+		foreach (FileInfo f in info)
 		{
-			f = tempArray1[tempVar1];
 			// TestTrial is kept out of the list so it can never be opened from here.
 			if (RemoveExtension(f.Name) != "TestTrial")
-				fileNames.Push(this.RemoveExtension(f.Name));
-			tempVar1++;
+				fileNames.Push(RemoveExtension(f.Name));
 		}
 
 		// Rows are 50 units tall and about five fit in view, so the scroll limit is the list

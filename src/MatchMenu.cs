@@ -160,11 +160,8 @@ public class MatchMenu : MonoBehaviour
 					opponent2 = n.Attributes["opponent"].Value;
 					if (!float.TryParse(n.Attributes["time"].Value, out opponentTime2))
 						opponentTime2 = 0;
-					// The lower time wins. If the second record's opponent is this player, winning
-					// needs a strictly lower opponentTime2. Otherwise a tie also counts as a win,
-					// because !(a >= b) holds when the times are equal only if neither is NaN...
-					// it is false on equal times, so only a strictly lower opponentTime2 wins
-					// there too.
+					// The lower time wins and a tie loses: when the second record's opponent is this
+					// player, opponentTime2 must be the lower one; otherwise opponentTime must.
 					if (n.Attributes["opponentid"].Value == MyGPG.id && opponentTime2 < opponentTime || n.Attributes["opponentid"].Value != MyGPG.id && !(opponentTime >= opponentTime2))
 					{
 						winner = true;

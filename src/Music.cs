@@ -21,16 +21,14 @@ public class Music : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		GameObject[] objs;
-		objs = GameObject.FindGameObjectsWithTag("Music");
+		GameObject[] objs = GameObject.FindGameObjectsWithTag("Music");
 		// When a scene is loaded again it brings another tagged copy; only the object marked first
 		// survives.
 		if (objs.Length > 1)
 		{
 			for (int i = 0; i < objs.Length; i++)
 			{
-				GameObject o;
-				o = objs[i];
+				GameObject o = objs[i];
 				if (!((Music) o.GetComponent(typeof(Music))).first)
 				{
 					UnityEngine.Object.Destroy(o);
@@ -41,17 +39,16 @@ public class Music : MonoBehaviour
 		{
 			first = true;
 		}
-		UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) (transform as Transform).gameObject);
+		UnityEngine.Object.DontDestroyOnLoad(transform.gameObject);
 		source = ((AudioSource) GetComponent(typeof(AudioSource)));
 	}
 
 	public virtual void Update()
 	{
-		int rS = default(int);
 		if (!source.isPlaying)
 		{
 			// A track may repeat; old_played is only recorded.
-			rS = UnityEngine.Random.Range(0, songs.Length);
+			int rS = UnityEngine.Random.Range(0, songs.Length);
 			source.clip = songs[rS];
 			source.Play();
 			old_played = rS;
@@ -65,8 +62,7 @@ public class Music : MonoBehaviour
 	{
 		for (int i = 0; i < data.Length; i++)
 		{
-			int j;
-			j = i / 2;
+			int j = i / 2;
 			if (rN % 2 == 0)
 			{
 				j = i * 2 % data.Length;

@@ -60,25 +60,23 @@ public class MyUtils : MonoBehaviour
 		// block the casts, and set back to 0 afterwards.
 		if (otherTrans.FindChild("BridgeRay") && otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray"))
 		{
-			(otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray") as Transform).gameObject.layer = 2;
+			otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray").gameObject.layer = 2;
 		}
 		// Casts 360 rays, one per degree in the XY plane, from a point 0.2 units along the
 		// object's up axis with z set to 0. It returns the closest tagged hit that is not the
 		// ignored transform.
 		for (int angle = 0; angle < 360; angle++)
 		{
-			int degrees;
-			degrees = angle;
 			RaycastHit hit;
 			hit = default(RaycastHit);
 			Vector3 start;
 			start = otherTrans.position + otherTrans.up * 0.2f;
 			start.z = 0;
-			if (Physics.Raycast(start, Vector3.up * Mathf.Sin(degrees * 0.017453292f) + Vector3.right * Mathf.Cos(degrees * 0.017453292f), out hit))
+			if (Physics.Raycast(start, Vector3.up * Mathf.Sin(angle * Mathf.Deg2Rad) + Vector3.right * Mathf.Cos(angle * Mathf.Deg2Rad), out hit))
 			{
-				if ((hit.collider as Collider).tag == searchTag)
+				if (hit.collider.tag == searchTag)
 				{
-					if ((hit.collider as Collider).transform != ignore)
+					if (hit.collider.transform != ignore)
 					{
 						Transform t;
 						t = hit.transform;
@@ -107,7 +105,7 @@ public class MyUtils : MonoBehaviour
 		}
 		if (otherTrans.FindChild("BridgeRay") && otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray"))
 		{
-			(otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray") as Transform).gameObject.layer = 0;
+			otherTrans.FindChild("BridgeRay").FindChild("Bridge_ray").gameObject.layer = 0;
 		}
 		return nearest;
 	}
@@ -121,7 +119,7 @@ public class MyUtils : MonoBehaviour
 		float minDist;
 		minDist = Mathf.Infinity;
 		Component[] blocks;
-		blocks = (otherTrans.parent as Transform).GetComponentsInChildren(typeof(Block));
+		blocks = otherTrans.parent.GetComponentsInChildren(typeof(Block));
 		Transform nearest;
 		nearest = null;
 		Block block;
@@ -129,18 +127,18 @@ public class MyUtils : MonoBehaviour
 		for (int i = 0; i < blocks.Length; i++)
 		{
 			block = (Block) blocks[i];
-			if ((block.transform as Transform) == otherTrans)
+			if (block.transform == otherTrans)
 			{
 				continue;
 			}
-			if ((block.transform as Transform) == ignore)
+			if (block.transform == ignore)
 			{
 				continue;
 			}
-			dist = ((block.transform as Transform).position - otherTrans.position).sqrMagnitude;
+			dist = (block.transform.position - otherTrans.position).sqrMagnitude;
 			if (!(dist >= minDist))
 			{
-				nearest = block.transform as Transform;
+				nearest = block.transform;
 				minDist = dist;
 			}
 		}
@@ -153,24 +151,13 @@ public class MyUtils : MonoBehaviour
 	/// </summary>
 	public static void Resize()
 	{
-		float svgW;
-		int w2;
-		svgW = 0;
-		w2 = 0;
 		w = 800;
 		h = 500;
-		float svgWidth;
-		float svgHeight;
-		svgWidth = Screen.width / w;
-		svgHeight = Screen.height / h;
-		svgW = (int) ((Screen.width - Screen.width / svgWidth * svgHeight) / 2);
-		b = svgW / svgHeight;
-		svgWidth = svgHeight;
-		Vector3 scaleSvg;
-		scaleSvg = new Vector3(svgWidth, svgHeight, 1);
-		Vector3 translate;
-		translate = new Vector3(svgW, w2, 0);
-		GUI.matrix = Matrix4x4.TRS(translate, Quaternion.identity, scaleSvg);
+		float scaleX = Screen.width / w;
+		float scale = Screen.height / h;
+		float inset = (int) ((Screen.width - Screen.width / scaleX * scale) / 2);
+		b = inset / scale;
+		GUI.matrix = Matrix4x4.TRS(new Vector3(inset, 0, 0), Quaternion.identity, new Vector3(scale, scale, 1));
 	}
 
 	/// <summary>
@@ -179,25 +166,13 @@ public class MyUtils : MonoBehaviour
 	/// </summary>
 	public static Vector2 ResizePoint(Vector2 point)
 	{
-		float svgW;
-		int w2;
-		svgW = 0;
-		w2 = 0;
 		w = 800;
 		h = 500;
-		float svgWidth;
-		float svgHeight;
-		svgWidth = Screen.width / w;
-		svgHeight = Screen.height / h;
-		svgW = (int) ((Screen.width - Screen.width / svgWidth * svgHeight) / 2);
-		b = svgW / svgHeight;
-		svgWidth = svgHeight;
-		Vector2 scaleSvg;
-		scaleSvg = new Vector2(svgWidth, svgHeight);
-		Vector2 translate;
-		translate = new Vector2(b, w2);
-		Vector2 v;
-		v = point / svgHeight - translate;
+		float scaleX = Screen.width / w;
+		float scale = Screen.height / h;
+		float inset = (int) ((Screen.width - Screen.width / scaleX * scale) / 2);
+		b = inset / scale;
+		Vector2 v = point / scale - new Vector2(b, 0);
 		v.y = h - v.y;
 		return v;
 	}

@@ -24,7 +24,6 @@ public float apparitionTime;
     public virtual void OnGUI() {
 		MyUtils.Resize();
 		Color apparitionColor;
-		float color;
 		if(Time.timeSinceLevelLoad < dissolveTime){
 			// Fades in over dissolveTime: e.g. at 0.1 s of 0.2 s, alpha is 0.5.
 			float dissolveAlpha = Time.timeSinceLevelLoad / dissolveTime;
@@ -43,16 +42,14 @@ public float apparitionTime;
 			GUI.color = apparitionColor;
 	
 			if(GUI.color.a < 0){
-				color = 0;
 				apparitionColor = GUI.color;
-				apparitionColor.a = color;
+				apparitionColor.a = 0;
 				GUI.color = apparitionColor;
 			}
 		}
 		else if(Time.timeSinceLevelLoad >= dissolveTime){
-			color = 1;
 			apparitionColor = GUI.color;
-			apparitionColor.a = color;
+			apparitionColor.a = 1;
 			GUI.color = apparitionColor;
 		}
 
@@ -60,9 +57,8 @@ public float apparitionTime;
 		GUI.DrawTexture(new Rect(MyUtils.w * 0.25f, MyUtils.h * 0.25f, MyUtils.w * 0.5f, MyUtils.h * 0.5f), splashScreen, ScaleMode.ScaleToFit, true);
 
 		// Alpha is reset so later GUI drawing is not faded.
-		color = 1;
 		apparitionColor = GUI.color;
-		apparitionColor.a = color;
+		apparitionColor.a = 1;
 		GUI.color = apparitionColor;
         }
 

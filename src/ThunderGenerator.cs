@@ -27,7 +27,7 @@ public class ThunderGenerator : MonoBehaviour{
 	public Texture texture;
 	//the texture used for glow
 	public Texture glowTexture;
-	private GameObject gOTmp;
+	private GameObject glow;
 
 	public float sinFreq=0.02f;
 	private float freq;
@@ -72,11 +72,11 @@ public class ThunderGenerator : MonoBehaviour{
 		//set segments
 		lineRenderer1.SetVertexCount(Mathf.RoundToInt(nrOfSegments)+1);
 		
-		gOTmp=new GameObject();
-		gOTmp.name="glow";
-		gOTmp.transform.parent=this.gameObject.transform;
+		glow=new GameObject();
+		glow.name="glow";
+		glow.transform.parent=this.gameObject.transform;
 		
-		lineRenderer2=(LineRenderer)gOTmp.AddComponent(typeof(LineRenderer));
+		lineRenderer2=(LineRenderer)glow.AddComponent(typeof(LineRenderer));
 		lineRenderer2.material=new Material(Shader.Find("Particles/Additive"));
 		lineRenderer2.material.mainTexture=glowTexture;
 		//set width and segments
@@ -103,7 +103,7 @@ public class ThunderGenerator : MonoBehaviour{
 	public virtual void MyStop()
 	{
 		// Destroying the child also removes lineRenderer2, which lives on it.
-		Object.Destroy(gOTmp);
+		Object.Destroy(glow);
 		Object.Destroy(lineRenderer1);
 		lineRenderer1=null;lineRenderer2=null;
 	}

@@ -178,9 +178,9 @@ public class XmlLevelHandler: MonoBehaviour
 				// string. The attribute must exist on every LaserReceiver node, or reading .Value
 				// throws.
 				if (!string.IsNullOrEmpty (n.Attributes ["inverse"].Value))
-					((LaserReceiver)((Component)gO.transform.Find ("Receiver_point")).GetComponent (typeof(LaserReceiver))).action = Action.inverse;
+					((LaserReceiver)gO.transform.Find ("Receiver_point").GetComponent (typeof(LaserReceiver))).action = Action.inverse;
 				else
-					((LaserReceiver)((Component)gO.transform.Find ("Receiver_point")).GetComponent (typeof(LaserReceiver))).action = Action.direct;	
+					((LaserReceiver)gO.transform.Find ("Receiver_point").GetComponent (typeof(LaserReceiver))).action = Action.direct;	
 				((EditorElement)gO.GetComponent (typeof(EditorElement))).receiverInverse = n.Attributes ["inverse"].Value != string.Empty;
 			}
 
@@ -270,8 +270,8 @@ public class XmlLevelHandler: MonoBehaviour
 		// Every LaserReceiver in the scene is scanned, not just the ones from this file. The
 		// receiver is a child, so its target id is read from the parent's EditorElement.
 		foreach (LaserReceiver rO in recObjs) {	// Check all LaserReceivers for a target
-			if (rO.transform.parent && ((Component)rO.transform.parent).GetComponent (typeof(EditorElement))) {
-				GameObject rtarg = GameObject.Find (((EditorElement)((Component)rO.transform.parent).GetComponent (typeof(EditorElement))).receiverTarget.ToString ());
+			if (rO.transform.parent && rO.transform.parent.GetComponent (typeof(EditorElement))) {
+				GameObject rtarg = GameObject.Find (((EditorElement)rO.transform.parent.GetComponent (typeof(EditorElement))).receiverTarget.ToString ());
 				if (rtarg)
 					rO.target = (ActiveObject)rtarg.GetComponent (typeof(ActiveObject));
 			}	
